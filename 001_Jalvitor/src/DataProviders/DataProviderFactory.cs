@@ -1,0 +1,37 @@
+using Microsoft.SharePoint;
+using OrgChartData;
+using Jalvitor.OrgChart.Configuration;
+using System;
+using e5ckwaMGge3WP5J0tp;
+using eacfsK3htgW4739had;
+
+namespace DataProviders
+{
+    internal static class DataProviderFactory
+    {
+        public static IOrgChartService Create(OrgChartConfiguration config)
+        {
+            switch (config.DataProviderType)
+            {
+                case DataProviderType.SPList:
+                    return DataProviderFactory.CreateListProvider(config);
+                case DataProviderType.SPProfiles:
+                    return DataProviderFactory.CreateProfilesProvider(config);
+                default:
+                    // Any type other than list or profiles fails here, naming the value.
+                    throw new NotSupportedException("Not supported data provider type: " + config.DataProviderType);
+            }
+        }
+
+        public static IOrgChartService CreateListProvider(OrgChartConfiguration config)
+        {
+            return new ListIdGenerator { Configuration = config };
+        }
+
+        public static IOrgChartService CreateProfilesProvider(OrgChartConfiguration config)
+        {
+            // Takes the web URL from the current context, so it needs a live SharePoint request.
+            return new ProfilesProvider(SPContext.Current.Web.Url, config.IsCacheEnabled) { Configuration = config, IsCacheEnabled = true };
+        }
+    }
+}

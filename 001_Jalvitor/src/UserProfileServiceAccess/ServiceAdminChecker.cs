@@ -1,0 +1,80 @@
+namespace UserProfileServiceAccess {
+    using System;
+    using System.Linq;
+    using System.Reflection;
+    using Microsoft.SharePoint.Administration;
+    using Microsoft.SharePoint.Administration.AccessControl;
+    using Jalvitor.OrgChart.Utils;
+    using StringExtensions;
+    using EnumExtensions;
+
+    class ServiceAdminChecker {
+        const string ServiceApplicationName = "User Profile Service Application";
+        const string ServiceApplicationId = "72057594037927937";
+
+        /// <summary>
+        /// True only when an access entry for this user grants the ViewPage right; false when no
+        /// service application is found or no entry matches.
+        /// </summary>
+        public static bool UserHasCentralAdminRight(string e) {
+            SPServiceApplication serviceApplication = GetServiceApplication(ServiceApplicationName);
+            if (serviceApplication == null) {
+                return false;
+            }
+
+            SPCentralAdministrationSecurity security = serviceApplication.GetAdministrationAccessControl();
+            var acl = security.ToAcl();
+
+            global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights requiredRight = GetRequiredRight();
+            foreach (var ace in acl) {
+                var principalName = StringExtensions2.LastSegment(ace.PrincipalName);
+                var userName = StringExtensions2.LastSegment(e);
+                var isSameUser = principalName.Equals(userName, System.StringComparison.OrdinalIgnoreCase);
+                // Checked as a flag, so an entry granting ViewPage together with other rights
+                // still counts.
+                var hasRight = EnumExtensionMethods.HasFlag((Enum)ace.GrantRightsMask, (Enum)requiredRight);
+
+                if (isSameUser) {
+                    if (hasRight) {
+                        return true;
+                    }
+
+                }
+            }
+
+
+            return false;
+        }
+
+        private static global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights GetRequiredRight() {
+            // Enum.Parse throws ArgumentException if no member has this name.
+            return (global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights)System.Enum.Parse(typeof(global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights), "ViewPage");
+        }
+
+        private static SPServiceApplication GetServiceApplication(string e) {
+            try {
+                var spApps = global::Microsoft.SharePoint.SPContext.Current.Site.WebApplication.ServiceApplicationProxyGroup.Proxies;
+                var matchingProxies = spApps.Where((e1) => e1.TypeName.Equals("Search Administration Web Service Proxy"));
+                var proxyCount = matchingProxies.Count();
+                if (proxyCount == 0) {
+                    Logger.LogError("Service application 'Search Administration Web Service Proxy' not found.");
+                    return null;
+                } else if (proxyCount > 1) {
+                    Logger.LogWarning(string.Format("There are multiple service application proxies tied to this web application with name '{0}'. Registry SPServiceApplicationProxy.Instance returned. ", matchingProxies.First().Name));
+                }
+                var proxy = matchingProxies.First();
+
+                var type = proxy.GetType();
+                // GetMethod returns null when no such non-public instance member exists; the
+                // resulting exception on Invoke is caught below.
+                MethodInfo method = type.GetMethod("Instance", BindingFlags.NonPublic | BindingFlags.Instance);
+                var application = (SPServiceApplication)method.Invoke(proxy, null);
+                return application;
+            }
+            catch (Exception exc) {
+                Logger.LogError("Error occured while getting list of service applications with type 'Search Administration Web Service Proxy'.", exc);
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Holds no state, and constructing it has no effect.
+/// </summary>
+internal class ILLicenseModule
+{
+    public ILLicenseModule()
+    {
+    }
+}
