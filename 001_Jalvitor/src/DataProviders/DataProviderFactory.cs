@@ -2,8 +2,8 @@ using Microsoft.SharePoint;
 using OrgChartData;
 using Jalvitor.OrgChart.Configuration;
 using System;
-using e5ckwaMGge3WP5J0tp;
-using eacfsK3htgW4739had;
+using ListProvisioning;
+using Jalvitor.OrgChart.Provider;
 
 namespace DataProviders
 {

@@ -136,6 +136,18 @@ namespace OrgChartCaching2
 
 
 
+        private bool? isCacheEnabled;
+
+        /// <summary>
+        /// Follows the configuration's setting until set. When off, every load reads the data
+        /// source again.
+        /// </summary>
+        public bool IsCacheEnabled
+        {
+            get { return isCacheEnabled ?? (Configuration != null && Configuration.IsCacheEnabled); }
+            set { isCacheEnabled = value; }
+        }
+
         public OrgChartCache()
 
         {
@@ -381,31 +393,7 @@ namespace OrgChartCaching2
 
                 // A person matches when the query appears, ignoring case, in any one of these
                 // seven fields.
-                if (StringExtensions2.ContainsIgnoreCase(res.FullName, query)
-
-
-
-                    || StringExtensions2.ContainsIgnoreCase(res.Department, query)
-
-
-
-                    || StringExtensions2.ContainsIgnoreCase(res.Title, query)
-
-
-
-                    || StringExtensions2.ContainsIgnoreCase(res.Office, query)
-
-
-
-                    || StringExtensions2.ContainsIgnoreCase(res.WorkEmail, query)
-
-
-
-                    || StringExtensions2.ContainsIgnoreCase(res.WorkPhone, query)
-
-
-
-                    || StringExtensions2.ContainsIgnoreCase(res.CellPhone, query))
+                if (MatchesQuery(res, query))
 
 
 
@@ -444,6 +432,40 @@ namespace OrgChartCaching2
 
 
 
+
+
+        /// <summary>
+        /// A person matches when the query appears, ignoring case, in any one of these seven
+        /// fields.
+        /// </summary>
+        protected static bool MatchesQuery(PersonInfo res, string query)
+        {
+            return StringExtensions2.ContainsIgnoreCase(res.FullName, query)
+
+
+
+                    || StringExtensions2.ContainsIgnoreCase(res.Department, query)
+
+
+
+                    || StringExtensions2.ContainsIgnoreCase(res.Title, query)
+
+
+
+                    || StringExtensions2.ContainsIgnoreCase(res.Office, query)
+
+
+
+                    || StringExtensions2.ContainsIgnoreCase(res.WorkEmail, query)
+
+
+
+                    || StringExtensions2.ContainsIgnoreCase(res.WorkPhone, query)
+
+
+
+                    || StringExtensions2.ContainsIgnoreCase(res.CellPhone, query);
+        }
 
         /// <summary>
 
@@ -1066,6 +1088,7 @@ namespace OrgChartCaching2
         {
             var persons  = new Dictionary<string, PersonInfo>();
             var emptyCache = false;
+            forceRefresh = forceRefresh || !IsCacheEnabled;
 
             if (!forceRefresh)
             {
@@ -1087,6 +1110,7 @@ namespace OrgChartCaching2
         {
             var groupsAndUsers = new GroupsAndPersons();
             var emptyCache = false;
+            forceRefresh = forceRefresh || !IsCacheEnabled;
 
             if (!forceRefresh)
             {
@@ -1141,6 +1165,68 @@ namespace OrgChartCaching2
             HttpContext.Current.Cache.Remove(GetUsersCacheKey());
 
             HttpContext.Current.Cache.Add(GetUsersCacheKey(), data, null, GetCacheExpiration(), Cache.NoSlidingExpiration, CacheItemPriority.Normal, null);
+        }
+
+        /// <summary>
+        /// Keeps the people that pass the filtration rule and walks down from each root the root
+        /// rule picks; with no root rule, the people whose manager is not among them are roots.
+        /// </summary>
+        protected Dictionary<string, PersonInfo> BuildPersons(IEnumerable<PersonInfo> source)
+        {
+            var persons = new Dictionary<string, PersonInfo>();
+            var filtered = source.Where(x => Client.Matches(Configuration.FiltrationRule, x)).ToList();
+            var lookup = filtered.ToLookup(x => x.Manager ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            foreach (var root in GetRoots(filtered).Where(x => !persons.ContainsKey(x.Id)))
+            {
+                persons.Add(root.Id, root);
+                AddSubordinateUsers(persons, lookup, root.Id);
+            }
+            return persons;
+        }
+
+        /// <summary>
+        /// The same people as BuildPersons, gathered in groups from each root down.
+        /// </summary>
+        protected GroupsAndPersons BuildGroupsAndPersons(IEnumerable<PersonInfo> source)
+        {
+            var persons = new Dictionary<string, PersonInfo>();
+            var groups = new Dictionary<string, OrgChartGroup>();
+            var filtered = source.Where(x => Client.Matches(Configuration.FiltrationRule, x)).ToList();
+            var lookup = filtered.ToLookup(x => x.Manager ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            foreach (var root in GetRoots(filtered).Where(x => !persons.ContainsKey(x.Id)))
+            {
+                persons.Add(root.Id, root);
+                InitializeGroupHierarchy(persons, groups, lookup, root, null, lookup[root.Id], 0);
+            }
+            return new GroupsAndPersons { Groups = groups.Values.ToList(), Persons = persons };
+        }
+
+        private IEnumerable<PersonInfo> GetRoots(List<PersonInfo> persons)
+        {
+            if (!string.IsNullOrEmpty(Configuration.RootNodeRule))
+            {
+                var conditions = Client.GetConditions(Configuration.RootNodeRule);
+                return persons.Where(x => MatchesConditions(x, conditions));
+            }
+            var ids = new HashSet<string>(persons.Select(x => x.Id), StringComparer.OrdinalIgnoreCase);
+            return persons.Where(x => string.IsNullOrEmpty(x.Manager) || !ids.Contains(x.Manager));
+        }
+
+        /// <summary>
+        /// After a change to the data source: drops the shared entry and this instance's copies.
+        /// </summary>
+        protected void ResetCache()
+        {
+            EraseCache();
+            CachedPersons = null;
+            CachedGroupsAndPersons = null;
+        }
+
+        /// <summary>
+        /// Each call opens and disposes its own SharePoint objects, so nothing is held here.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         public void EraseCache()

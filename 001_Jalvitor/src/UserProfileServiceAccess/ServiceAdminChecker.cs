@@ -32,7 +32,7 @@ namespace UserProfileServiceAccess {
                 var isSameUser = principalName.Equals(userName, System.StringComparison.OrdinalIgnoreCase);
                 // Checked as a flag, so an entry granting ViewPage together with other rights
                 // still counts.
-                var hasRight = EnumExtensionMethods.HasFlag((Enum)ace.GrantRightsMask, (Enum)requiredRight);
+                var hasRight = EnumExtensionMethods.IsFlagSet((Enum)ace.GrantRightsMask, (Enum)requiredRight);
 
                 if (isSameUser) {
                     if (hasRight) {

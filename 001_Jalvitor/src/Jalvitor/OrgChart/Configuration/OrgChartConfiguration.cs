@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalvitor.OrgChart.Exceptions;
-using Jalvitor.OrgChart.Models;
+using Jalvitor.OrgChart.Model;
 using Jalvitor.OrgChart.Provider;
 using Jalvitor.OrgChart.Utils;
 using System.Runtime.Serialization;

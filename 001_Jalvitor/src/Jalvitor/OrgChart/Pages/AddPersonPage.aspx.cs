@@ -344,8 +344,8 @@ namespace WebControlExtensions
     internal static class StyleExtensions
     {
         /// <summary>
-        /// Both helpers set the same "display" key, so calling one after the other leaves the last
-        /// call's value.
+        /// The helpers set or remove the same "display" key, so calling one after the other leaves
+        /// the last call's value.
         /// </summary>
         public static void AddStyleProperty(this WebControl webControl)
         {
@@ -355,6 +355,11 @@ namespace WebControlExtensions
         public static void Hide(this WebControl webControl)
         {
             webControl.Style.Add("display", "none");
+        }
+
+        public static void RemoveStyleProperty(this WebControl webControl)
+        {
+            webControl.Style.Remove("display");
         }
     }
 }

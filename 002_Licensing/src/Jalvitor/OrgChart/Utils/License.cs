@@ -10,7 +10,7 @@ namespace Jalvitor.OrgChart.Utils
         static License()
         {
             // Throws if the provider grants no licence, so every later use of this type fails.
-            LicenseManager.Validate(typeof(License));
+            System.ComponentModel.LicenseManager.Validate(typeof(License));
         }
 
         public LicenseType Type { get; set; }

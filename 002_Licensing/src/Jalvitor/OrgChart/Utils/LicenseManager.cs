@@ -6,6 +6,8 @@ namespace Jalvitor.OrgChart.Utils
     using System.IO;
     using Microsoft.SharePoint;
     using System.Runtime.Serialization.Json;
+    using ProtectionHost;
+    using LicenseStatus;
 
     public static class LicenseManager
     {

@@ -15,6 +15,8 @@ namespace Jalvitor.OrgChart.Utils
 
         private static string ProductName { get { return Assembly.GetExecutingAssembly().GetName().Name; } }
 
+        public static string TitleInfo { get { return ProductName + " " + Assembly.GetExecutingAssembly().GetName().Version; } }
+
         public static void LogError(string message)
         {
             Logger.LogError(message, null);

@@ -1,0 +1,8 @@
+namespace Jalvitor.OrgChart.Utils
+{
+    public enum LicenseType
+    {
+        Trial,
+        Production
+    }
+}

@@ -1,0 +1,9 @@
+namespace Licensing
+{
+    /// <summary>
+    /// Marks this assembly: used only as typeof(StringTable).Assembly.
+    /// </summary>
+    internal class StringTable
+    {
+    }
+}
