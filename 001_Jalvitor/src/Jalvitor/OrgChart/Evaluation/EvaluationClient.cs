@@ -49,7 +49,7 @@ namespace Jalvitor.OrgChart.Evaluation
         public Dictionary<string, string> GetConditions(string rule)
         {
             var conditions = new Dictionary<string, string>();
-            AddConditions(new Expression(rule).LogicalExpression, conditions);
+            AddConditions(NCalc.Factories.LogicalExpressionFactory.Create(rule), conditions);
             return conditions;
         }
 

@@ -3,14 +3,14 @@
 <html>
 <head runat="server">
     <title>Add person</title>
-    <SharePoint:CssRegistration ID="jquery_ui_custom" runat="server" Name="Jalvitor.OrgChart/css/jquery-ui.custom.css" />
-    <SharePoint:CssRegistration ID="select2" runat="server" Name="Jalvitor.OrgChart/css/select2.css" />
-    <SharePoint:CssRegistration ID="orgchart" runat="server" Name="Jalvitor.OrgChart/css/orgchart.css" />
-    <SharePoint:ScriptLink ID="jquery_js" runat="server" Name="Jalvitor.OrgChart/js/jquery.js" />
-    <SharePoint:ScriptLink ID="jquery_ui_custom_js" runat="server" Name="Jalvitor.OrgChart/js/jquery-ui.custom.js" />
-    <SharePoint:ScriptLink ID="orgchart_js" runat="server" Name="Jalvitor.OrgChart/js/orgchart.js" />
-    <SharePoint:ScriptLink ID="select2_min_js" runat="server" Name="Jalvitor.OrgChart/js/select2.min.js" />
-    <SharePoint:ScriptLink ID="handlebars_js" runat="server" Name="Jalvitor.OrgChart/js/handlebars.js" />
+    <SharePoint:CssRegistration ID="jquery_ui_custom" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/css/jquery-ui.custom.css" />
+    <SharePoint:CssRegistration ID="select2" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/css/select2.css" />
+    <SharePoint:CssRegistration ID="orgchart" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/css/orgchart.css" />
+    <SharePoint:ScriptLink ID="jquery_js" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/js/jquery.js" />
+    <SharePoint:ScriptLink ID="jquery_ui_custom_js" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/js/jquery-ui.custom.js" />
+    <SharePoint:ScriptLink ID="orgchart_js" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/js/orgchart.js" />
+    <SharePoint:ScriptLink ID="select2_min_js" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/js/select2.min.js" />
+    <SharePoint:ScriptLink ID="handlebars_js" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/js/handlebars.js" />
 </head>
 <body>
     <form id="AddPersonForm" runat="server">

@@ -3,9 +3,9 @@
 <html>
 <head runat="server">
     <title>Edit person</title>
-    <SharePoint:CssRegistration ID="orgchart" runat="server" Name="Jalvitor.OrgChart/css/orgchart.css" />
-    <SharePoint:ScriptLink ID="jquery_js" runat="server" Name="Jalvitor.OrgChart/js/jquery.js" />
-    <SharePoint:ScriptLink ID="orgchart_js" runat="server" Name="Jalvitor.OrgChart/js/orgchart.js" />
+    <SharePoint:CssRegistration ID="orgchart" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/css/orgchart.css" />
+    <SharePoint:ScriptLink ID="jquery_js" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/js/jquery.js" />
+    <SharePoint:ScriptLink ID="orgchart_js" runat="server" Name="/_layouts/15/Jalvitor.OrgChart/js/orgchart.js" />
 </head>
 <body>
     <form id="EditPersonForm" runat="server">
