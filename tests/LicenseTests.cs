@@ -71,7 +71,8 @@ namespace Jalvitor.OrgChart.Tests
             WithTrial(DateTime.Today.AddDays(-31), licenses =>
             {
                 Assert.False(LicenseManager.LicenseInfo.IsValid);
-                var ex = Assert.Throws<Exception>(() => LicenseManager.ThrowIfIsInvalid());
+                var provider = DataProviders.DataProviderFactory.Create(new Configuration.OrgChartConfiguration());
+                var ex = Assert.Throws<Exception>(() => provider.GetPersons(true));
                 Assert.Equal("License is invalid", ex.Message);
             });
         }
