@@ -241,7 +241,8 @@ namespace Microsoft.SharePoint
                 {
                     throw new ArgumentException("Field '" + fieldName + "' is read-only.");
                 }
-                values[field.InternalName] = value;
+                // As SharePoint does, an empty text is kept as no value.
+                values[field.InternalName] = "".Equals(value) ? null : value;
             }
         }
 

@@ -69,6 +69,9 @@ namespace Microsoft.SharePoint.WebPartPages
     /// <summary>A web part that also works as a plain control on an ordinary page.</summary>
     public class WebPart : System.Web.UI.WebControls.WebParts.WebPart
     {
+        // Mono's Part.Direction is not implemented; a panel reads it when it renders.
+        public override System.Web.UI.WebControls.ContentDirection Direction { get; set; }
+
         public override void DataBind()
         {
             // Mono's Part.DataBind is not implemented; bind as Control.DataBind does.

@@ -14,7 +14,7 @@
 </head>
 <body>
     <form id="AddPersonForm" runat="server">
-        <div id="ErrorContainer" runat="server" visible="false"><asp:Literal ID="ErrorMessage" runat="server" /></div>
+        <div id="ErrorContainer" runat="server" visible="false" enableviewstate="false"><asp:Literal ID="ErrorMessage" runat="server" /></div>
         <div>
             <asp:RadioButton ID="Existing" runat="server" GroupName="PersonSource" Text="Existing employee" />
             <input type="text" name="ExistingEmployeeId" />

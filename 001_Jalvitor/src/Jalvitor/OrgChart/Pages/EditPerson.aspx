@@ -9,7 +9,7 @@
 </head>
 <body>
     <form id="EditPersonForm" runat="server">
-        <div id="ErrorContainer" runat="server" visible="false"><asp:Literal ID="ErrorMessage" runat="server" /></div>
+        <div id="ErrorContainer" runat="server" visible="false" enableviewstate="false"><asp:Literal ID="ErrorMessage" runat="server" /></div>
         <asp:Repeater ID="FieldsRepeater" runat="server">
             <ItemTemplate>
                 <div>
