@@ -1174,13 +1174,7 @@ namespace OrgChartCaching2
         protected Dictionary<string, PersonInfo> BuildPersons(IEnumerable<PersonInfo> source)
         {
             var persons = new Dictionary<string, PersonInfo>();
-            var filtered = source.Where(x => Client.Matches(Configuration.FiltrationRule, x)).ToList();
-            var lookup = filtered.ToLookup(x => x.Manager ?? string.Empty, StringComparer.OrdinalIgnoreCase);
-            foreach (var root in GetRoots(filtered).Where(x => !persons.ContainsKey(x.Id)))
-            {
-                persons.Add(root.Id, root);
-                AddSubordinateUsers(persons, lookup, root.Id);
-            }
+            WalkFromRoots(source, persons, (root, lookup) => AddSubordinateUsers(persons, lookup, root.Id));
             return persons;
         }
 
@@ -1191,14 +1185,19 @@ namespace OrgChartCaching2
         {
             var persons = new Dictionary<string, PersonInfo>();
             var groups = new Dictionary<string, OrgChartGroup>();
+            WalkFromRoots(source, persons, (root, lookup) => InitializeGroupHierarchy(persons, groups, lookup, root, null, lookup[root.Id], 0));
+            return new GroupsAndPersons { Groups = groups.Values.ToList(), Persons = persons };
+        }
+
+        private void WalkFromRoots(IEnumerable<PersonInfo> source, Dictionary<string, PersonInfo> persons, Action<PersonInfo, ILookup<string, PersonInfo>> walk)
+        {
             var filtered = source.Where(x => Client.Matches(Configuration.FiltrationRule, x)).ToList();
             var lookup = filtered.ToLookup(x => x.Manager ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             foreach (var root in GetRoots(filtered).Where(x => !persons.ContainsKey(x.Id)))
             {
                 persons.Add(root.Id, root);
-                InitializeGroupHierarchy(persons, groups, lookup, root, null, lookup[root.Id], 0);
+                walk(root, lookup);
             }
-            return new GroupsAndPersons { Groups = groups.Values.ToList(), Persons = persons };
         }
 
         private IEnumerable<PersonInfo> GetRoots(List<PersonInfo> persons)
