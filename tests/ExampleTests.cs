@@ -21,6 +21,7 @@ namespace Jalvitor.OrgChart.Tests
     {
         public const string Url = "http://127.0.0.1:18090";
         public const string Service = Url + "/_vti_bin/Jalvitor.OrgChart/OrgChartService.svc";
+        public static string Root;
         public readonly HttpClient Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() });
 
         public ExampleHost()
@@ -35,12 +36,12 @@ namespace Jalvitor.OrgChart.Tests
 
         private static void Run(string argument)
         {
-            var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "example", "start.sh")))
+            Root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(Root, "example", "start.sh")))
             {
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
+                Root = Path.GetDirectoryName(Root.TrimEnd('/'));
             }
-            var start = new ProcessStartInfo("bash", Path.Combine(root, "example", "start.sh") + " " + argument) { UseShellExecute = false, RedirectStandardOutput = true };
+            var start = new ProcessStartInfo("bash", Path.Combine(Root, "example", "start.sh") + " " + argument) { UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["ORGCHART_PORT"] = "18090";
             using (var process = Process.Start(start))
             {
@@ -200,6 +201,15 @@ namespace Jalvitor.OrgChart.Tests
             Assert.Contains("\"HierarchicalId\":\"0.1.1\"", Send(HttpMethod.Get, ExampleHost.Service + "/FindEmployeesInTree/orgchart?keyword=grace"));
             Send(HttpMethod.Put, ExampleHost.Service + "/ResetConfiguration/orgchart", "{}");
             Assert.Contains("{\"GetConfigurationResult\":null}", Send(HttpMethod.Get, ExampleHost.Service + "/GetConfiguration/orgchart"));
+        }
+
+        [Fact]
+        public void ChartErrorsAreLoggedAndShownAsTheGeneralMessage()
+        {
+            Configure("{\"DataProviderType\":0,\"ListDataSourceSettings\":{\"ListId\":\"" + Guid.NewGuid() + "\"}}");
+
+            Assert.Contains("An error occurred while loading the organization chart.", PostBack(string.Empty));
+            Assert.Contains("InitOrgChart | System.ArgumentException: No list with ID", File.ReadAllText(Path.Combine(ExampleHost.Root, "example", "site", "sharepoint-uls.log")));
         }
 
         [Fact]
