@@ -60,12 +60,16 @@ namespace Jalvitor.OrgChart.Tests
         [Fact]
         public void ListChartShowsTheDemoPeopleUnderTheirManagers()
         {
-            var persons = NewList().GetPersons(true);
+            var provider = NewList();
+            var persons = provider.GetPersons(true);
 
             Assert.Equal(8, persons.Count);
             Assert.Equal("", Named(persons, "Alice Carter").Manager);
             Assert.Equal(Named(persons, "Clara Jensen").Id, Named(persons, "Grace Kim").Manager);
             Assert.Equal("Software Engineer", Named(persons, "Grace Kim").Title);
+
+            provider.Configuration.ListDataSourceSettings.ViewID = SPContext.Current.Web.Lists["People"].Views.Add("Top three", 3).ID.ToString();
+            Assert.Equal(3, DataProviderFactory.Create(provider.Configuration).GetPersons(true).Count);
         }
 
         [Fact]
