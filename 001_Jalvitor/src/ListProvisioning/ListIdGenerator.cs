@@ -192,10 +192,23 @@ namespace ListProvisioning
             return items.ToPersonInfos(Configuration.FieldsMapping);
         }
 
+        /// <summary>
+        /// Null when the id is no item's; GetItemById throws ArgumentException for a missing item.
+        /// </summary>
         private static SPListItem FindItem(SPList list, string id)
         {
             int itemId;
-            return int.TryParse(id, out itemId) ? list.Items.Cast<SPListItem>().FirstOrDefault(x => x.ID == itemId) : null;
+            if (int.TryParse(id, out itemId))
+            {
+                try
+                {
+                    return list.GetItemById(itemId);
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+            return null;
         }
 
         private static SPListItem GetItem(SPList list, string id)
