@@ -5,6 +5,7 @@
 <%@ Import Namespace="System.Security.Principal" %>
 <%@ Import Namespace="Microsoft.SharePoint" %>
 <%@ Import Namespace="Microsoft.SharePoint.Administration" %>
+<%@ Import Namespace="Microsoft.SharePoint.Administration.AccessControl" %>
 <%@ Import Namespace="Microsoft.Office.Server.UserProfiles" %>
 <script runat="server">
     // The host's part: SharePoint signs the user in and holds the user profiles before the product's code runs.
@@ -30,6 +31,10 @@
             using (var site = new SPSite(siteUrl))
             {
                 site.RootWeb.EnsureUser(DemoUser).IsSiteAdmin = true;
+                // The User Profile Service's proxy in the web application's group, the demo user one of its administrators.
+                var userProfileService = new SPServiceApplication("User Profile Service Application");
+                userProfileService.GetAdministrationAccessControl().SetAccessRule(DemoUser, SPCentralAdministrationRights.ViewPage);
+                site.WebApplication.ServiceApplicationProxyGroup.Proxies.Add(new SPServiceApplicationProxy(userProfileService.Name, "Search Administration Web Service Proxy", userProfileService));
                 var profiles = new UserProfileManager(SPServiceContext.GetContext(site));
                 // profiles.txt: a header of profile property names, then one profile a line, values split by '|'.
                 string[] lines = File.ReadAllLines(Server.MapPath("~/App_Data/profiles.txt")).Where(l => l.Trim().Length > 0).ToArray();

@@ -144,7 +144,9 @@ namespace Jalvitor.OrgChart.Tests
             Configure("{\"DataProviderType\":1}");
             Assert.StartsWith("302 ", PostBack("clearCache"));
 
-            var people = People(PostBack("replaceState#"));
+            var html = PostBack("replaceState#");
+            Assert.Contains("EditModeOnOff\">Edit mode</a>", html);
+            var people = People(html);
             Assert.Equal(6, people.Count);
             Assert.Equal(people["Samuel Price"] + ".1", people["Mia Chen"]);
         }

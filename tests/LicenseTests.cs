@@ -71,9 +71,12 @@ namespace Jalvitor.OrgChart.Tests
             WithTrial(DateTime.Today.AddDays(-31), licenses =>
             {
                 Assert.False(LicenseManager.LicenseInfo.IsValid);
-                var provider = DataProviders.DataProviderFactory.Create(new Configuration.OrgChartConfiguration());
-                var ex = Assert.Throws<Exception>(() => provider.GetPersons(true));
-                Assert.Equal("License is invalid", ex.Message);
+                foreach (var type in new[] { Configuration.DataProviderType.SPList, Configuration.DataProviderType.SPProfiles })
+                {
+                    var provider = DataProviders.DataProviderFactory.Create(new Configuration.OrgChartConfiguration { DataProviderType = type });
+                    Assert.Equal("License is invalid", Assert.Throws<Exception>(() => provider.GetPersons(true)).Message);
+                    Assert.Equal("License is invalid", Assert.Throws<Exception>(() => provider.FindEmployeesInDataSource("carter")).Message);
+                }
             });
         }
 

@@ -166,6 +166,7 @@ namespace ListProvisioning
 
         private T WithList<T>(Func<SPList, T> action)
         {
+            Jalvitor.OrgChart.Utils.LicenseManager.ThrowIfIsInvalid();
             using (var site = new SPSite(GetWebUrl(Settings)))
             using (var web = site.OpenWeb())
             {

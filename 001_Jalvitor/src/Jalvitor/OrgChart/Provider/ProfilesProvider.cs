@@ -95,6 +95,7 @@ namespace Jalvitor.OrgChart.Provider
 
         private T WithProfiles<T>(Func<UserProfileManager, T> action)
         {
+            Jalvitor.OrgChart.Utils.LicenseManager.ThrowIfIsInvalid();
             using (var site = new SPSite(webUrl))
             {
                 return action(new UserProfileManager(SPServiceContext.GetContext(site)));

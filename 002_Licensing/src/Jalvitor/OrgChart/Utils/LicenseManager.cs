@@ -24,7 +24,7 @@ namespace Jalvitor.OrgChart.Utils
                 }
 
                 //Check production licenses
-                var licenses = Directory.GetFiles(HttpContext.Current.Server.MapPath("_layouts/15/Jalvitor.OrgChart/Licenses/"), "*.lic");
+                var licenses = Directory.GetFiles(HttpContext.Current.Server.MapPath("~/_layouts/15/Jalvitor.OrgChart/Licenses/"), "*.lic");
                 SPSecurity.RunWithElevatedPrivileges(delegate()
                 {
                     foreach (var license in licenses)
