@@ -34,7 +34,7 @@
                 // The User Profile Service's proxy in the web application's group, the demo user one of its administrators.
                 var userProfileService = new SPServiceApplication("User Profile Service Application");
                 userProfileService.GetAdministrationAccessControl().SetAccessRule(DemoUser, SPCentralAdministrationRights.ViewPage);
-                site.WebApplication.ServiceApplicationProxyGroup.Proxies.Add(new SPServiceApplicationProxy(userProfileService.Name, "Search Administration Web Service Proxy", userProfileService));
+                site.WebApplication.ServiceApplicationProxyGroup.Proxies.Add(new SPServiceApplicationProxy(userProfileService.Name, "User Profile Service Application Proxy", userProfileService));
                 var profiles = new UserProfileManager(SPServiceContext.GetContext(site));
                 // profiles.txt: a header of profile property names, then one profile a line, values split by '|'.
                 string[] lines = File.ReadAllLines(Server.MapPath("~/App_Data/profiles.txt")).Where(l => l.Trim().Length > 0).ToArray();

@@ -132,18 +132,27 @@ namespace Jalvitor.OrgChart.Tests
         }
 
         [Fact]
-        public void ProfilesComeFromTheCacheUntilARefreshIsForced()
+        public void ProfilesComeFromTheCacheUntilARefreshIsForcedOrCachingIsOff()
         {
-            var provider = NewProfiles("example\\ceo|Olivia Stone|");
-            Assert.Single(provider.GetPersons(false));
+            var configuration = NewProfiles("example\\ceo|Olivia Stone|").Configuration;
+            configuration.IsCacheEnabled = true;
+            Assert.Single(DataProviderFactory.Create(configuration).GetPersons(false));
+            AddProfile("example\\new");
+
+            Assert.Single(DataProviderFactory.Create(configuration).GetPersons(false));
+            configuration.IsCacheEnabled = false;
+            Assert.Equal(2, DataProviderFactory.Create(configuration).GetPersons(false).Count);
+            AddProfile("example\\newer");
+            configuration.IsCacheEnabled = true;
+            Assert.Equal(3, DataProviderFactory.Create(configuration).GetPersons(true).Count);
+        }
+
+        private static void AddProfile(string account)
+        {
             using (var site = new SPSite(SPContext.Current.Web.Url))
             {
-                new UserProfileManager(SPServiceContext.GetContext(site)).CreateUserProfile("example\\new").Commit();
+                new UserProfileManager(SPServiceContext.GetContext(site)).CreateUserProfile(account).Commit();
             }
-
-            var again = DataProviderFactory.Create(provider.Configuration);
-            Assert.Single(again.GetPersons(false));
-            Assert.Equal(2, DataProviderFactory.Create(provider.Configuration).GetPersons(true).Count);
         }
 
         [Fact]

@@ -163,7 +163,7 @@ namespace Jalvitor.OrgChart.Tests
         }
 
         [Fact]
-        public void AddPersonPageAddsANewPersonOrRefusesAMissingEmployee()
+        public void AddPersonPageAddsANewPersonOrRefusesATakenIdOrAMissingEmployee()
         {
             Configure("{\"DataProviderType\":0,\"ListDataSourceSettings\":{\"NewListName\":\"NEW\",\"FillTestData\":true}}");
             var add = ExampleHost.Url + "/_layouts/Jalvitor/OrgChart/Pages/AddPerson.aspx?ConfigKey=orgchart&ParentID=1&IsDlg=1";
@@ -171,6 +171,12 @@ namespace Jalvitor.OrgChart.Tests
             Assert.Contains("window.close()", Post(add, "PersonSource=CreateNew", "FieldsRepeater$ctl00$FieldTextbox=Ivy Nakamura", "SaveButton=Save"));
             Assert.Equal("0.2", People(PostBack("replaceState#"))["Ivy Nakamura"]);
             Assert.Contains("Select existing person", Post(add, "PersonSource=Existing", "ExistingEmployeeId=", "SaveButton=Save"));
+
+            Configure("{\"DataProviderType\":1,\"FieldsMapping\":[{\"InternalFieldName\":\"AccountName\",\"OrgChartFieldName\":\"{text11-id}\",\"ShowInNewForm\":true},{\"InternalFieldName\":\"PreferredName\",\"OrgChartFieldName\":\"{text11-name}\",\"ShowInNewForm\":true},{\"InternalFieldName\":\"Manager\",\"OrgChartFieldName\":\"{text11-manager}\"}]}");
+            var account = "FieldsRepeater$ctl00$FieldTextbox=example\\jack";
+            Assert.Contains("window.close()", Post(add, "PersonSource=CreateNew", account, "FieldsRepeater$ctl01$FieldTextbox=Jack Reed", "SaveButton=Save"));
+            Assert.Contains("An employee with the same ID already exists", Post(add, "PersonSource=CreateNew", account, "SaveButton=Save"));
+            Assert.DoesNotContain("Jack Reed", People(PostBack("deleteId#example\\jack")).Keys);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Jalvitor.OrgChart.Configuration;
@@ -27,16 +28,21 @@ namespace Jalvitor.OrgChart.Tests
         }
 
         [Fact]
-        public void UpgradeOnLoadSwitchesOnCollapsingAndKeepsTheVersion()
+        public void UpgradeStepSwitchesOnCollapsingOnceAndTheBuildsVersionIsKept()
         {
             TestSite.Open();
             var store = new ConfigurationStore();
             store.SaveConfiguration(new OrgChartConfiguration { DataProviderType = DataProviderType.SPProfiles }, "upgraded");
 
             UpgradeHelper.EnsureUpgraded("upgraded");
+            var configuration = new ConfigurationStore().LoadConfiguration("upgraded");
+            Assert.True(configuration.VisualConfiguration.IsCollapsingEnabled);
 
-            Assert.True(new ConfigurationStore().LoadConfiguration("upgraded").VisualConfiguration.IsCollapsingEnabled);
-            Assert.NotNull(SPContext.Current.Web.Properties["JalvitorOrgChartVersupgraded"]);
+            configuration.VisualConfiguration.IsCollapsingEnabled = false;
+            store.SaveConfiguration(configuration, "upgraded");
+            UpgradeHelper.EnsureUpgraded("upgraded");
+            Assert.False(new ConfigurationStore().LoadConfiguration("upgraded").VisualConfiguration.IsCollapsingEnabled);
+            Assert.Equal(FileVersionInfo.GetVersionInfo(typeof(UpgradeHelper).Assembly.Location).FileVersion, SPContext.Current.Web.Properties["JalvitorOrgChartVersupgraded"]);
         }
 
         [Fact]

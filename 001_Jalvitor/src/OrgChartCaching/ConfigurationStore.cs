@@ -15,8 +15,8 @@ namespace OrgChartCaching
 {
     /// <summary>
     /// Holds each web part's settings in the current web's property bag, under "JalvitorOrgChart"
-    /// plus the config key. Loaded entries stay in a per-instance cache, and SaveConfiguration
-    /// writes only the property bag.
+    /// plus the config key. Loaded entries stay in a per-instance cache until SaveConfiguration
+    /// writes the property bag.
     /// </summary>
     class ConfigurationStore
     {
@@ -141,6 +141,7 @@ namespace OrgChartCaching
 
                             web.Properties.Update();
 
+                            configurationCache.Remove(key);
                         }
                         finally
                         {

@@ -1056,8 +1056,8 @@ namespace OrgChartCaching2
         {
             LicenseManager.ThrowIfIsInvalid();
 
-            // Once the instance copy is set, it is returned even when forceRefresh is true.
-            if (CachedPersons != null)
+            // Once the instance copy is set, it is returned unless forceRefresh is true.
+            if (CachedPersons != null && !forceRefresh)
             {
                 return CachedPersons;
             }
@@ -1075,7 +1075,7 @@ namespace OrgChartCaching2
         {
             LicenseManager.ThrowIfIsInvalid();
 
-            if (CachedGroupsAndPersons != null)
+            if (CachedGroupsAndPersons != null && !forceRefresh)
             {
                 return CachedGroupsAndPersons;
             }
@@ -1140,9 +1140,9 @@ namespace OrgChartCaching2
             var isPersons = cachedData is Dictionary<string, PersonInfo>;
             var isGroupsAndPersons = cachedData is GroupsAndPersons;
 
-            // A GroupsAndPersons entry under the shared key counts as a miss, so persons are
-            // reloaded and overwrite it.
-            if (!isPersons && isGroupsAndPersons)
+            // A GroupsAndPersons entry under the shared key gives its persons; anything else is
+            // a miss.
+            if (!isPersons && !isGroupsAndPersons)
             {
                 return null;
             }

@@ -14,12 +14,12 @@ namespace OrgChartSorting
         {
             List<IVersionedResult> availileUpgrades = new List<IVersionedResult>();
 
-            // Every registered step is returned; add new upgrade steps here.
+            // Add new upgrade steps here; those not above the installed version (null: none yet) are left out.
             availileUpgrades.Add(new OrgChartCollapseConfigurator()); //create upgarde class
           
             // Steps run in ascending ResultVersion compared as strings, not numerically, so "10.0"
-            // sorts before "9.0".
-            return availileUpgrades.OrderBy(x => x.ResultVersion);
+            // sorts before "9.0"; the installed version is compared the same way.
+            return availileUpgrades.Where(x => version == null || string.Compare(x.ResultVersion, version) > 0).OrderBy(x => x.ResultVersion);
         }
     }
 }

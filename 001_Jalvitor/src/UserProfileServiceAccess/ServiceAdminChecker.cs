@@ -54,10 +54,10 @@ namespace UserProfileServiceAccess {
         private static SPServiceApplication GetServiceApplication(string e) {
             try {
                 var spApps = global::Microsoft.SharePoint.SPContext.Current.Site.WebApplication.ServiceApplicationProxyGroup.Proxies;
-                var matchingProxies = spApps.Where((e1) => e1.TypeName.Equals("Search Administration Web Service Proxy"));
+                var matchingProxies = spApps.Where((e1) => e1.Name.Equals(e));
                 var proxyCount = matchingProxies.Count();
                 if (proxyCount == 0) {
-                    Logger.LogError("Service application 'Search Administration Web Service Proxy' not found.");
+                    Logger.LogError(string.Format("Service application '{0}' not found.", e));
                     return null;
                 } else if (proxyCount > 1) {
                     Logger.LogWarning(string.Format("There are multiple service application proxies tied to this web application with name '{0}'. Registry SPServiceApplicationProxy.Instance returned. ", matchingProxies.First().Name));
@@ -72,7 +72,7 @@ namespace UserProfileServiceAccess {
                 return application;
             }
             catch (Exception exc) {
-                Logger.LogError("Error occured while getting list of service applications with type 'Search Administration Web Service Proxy'.", exc);
+                Logger.LogError(string.Format("Error occured while getting list of service applications with name '{0}'.", e), exc);
                 return null;
             }
         }

@@ -115,7 +115,7 @@ namespace Jalvitor.OrgChart.Model
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return IdHashCode;
         }
 
         #endregion

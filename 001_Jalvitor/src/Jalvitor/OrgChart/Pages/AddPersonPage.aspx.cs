@@ -207,9 +207,8 @@ namespace Jalvitor.OrgChart.Pages
             try
             {
                 OrgChartItem orgChartItem = GetOrgChartItemFromFields();
-                if (!string.IsNullOrEmpty(orgChartItem.ID))
+                if (!string.IsNullOrEmpty(orgChartItem.ID) && DataProvider.GetOrgChartItemById(orgChartItem.ID) != null)
                 {
-                    DataProvider.GetOrgChartItemById(orgChartItem.ID);
                     string existsMessage = "An employee with the same ID already exists";
                     Logger.LogError(existsMessage);
                     ShowError(existsMessage);

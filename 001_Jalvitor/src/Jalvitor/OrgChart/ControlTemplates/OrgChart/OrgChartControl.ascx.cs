@@ -193,6 +193,11 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
                 Logger.LogError("DataProvider", ex);
                 ShowErrorMessage(ex.Message);
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                // Response.Redirect ends the request this way (clearing the cache); not an error.
+                throw;
+            }
             catch (Exception ex)
             {
                 Logger.LogError("InitOrgChart", ex);
@@ -298,7 +303,7 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private PersonInfo GetSearchedPerson()
         {
-            return GetManager().FindEmployeesInTree(RequestConfigKey).FirstOrDefault();
+            return GetManager().FindEmployeesInTree(Page.Request[RequestParamKeyword]).FirstOrDefault();
         }
 
         private void InitWelcomeMessage()
@@ -624,7 +629,7 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private void LoadYOffsetForSearchContainer()
         {
-            var defaultYOffset = "60px";
+            var defaultYOffset = "69px";
             RemoveDefaultYOffsetAttribute(RightControlZone, defaultYOffset);
         }
 
