@@ -31,7 +31,7 @@ namespace DataProviders
         public static IOrgChartService CreateProfilesProvider(OrgChartConfiguration config)
         {
             // Takes the web URL from the current context, so it needs a live SharePoint request.
-            return new ProfilesProvider(SPContext.Current.Web.Url, config.IsCacheEnabled) { Configuration = config, IsCacheEnabled = config.IsCacheEnabled };
+            return new ProfilesProvider(SPContext.Current.Web.Url, config.IsCacheEnabled) { Configuration = config };
         }
     }
 }
