@@ -8,7 +8,7 @@ using Jalvitor.OrgChart.Extensions;
 using Jalvitor.OrgChart.Model;
 using Jalvitor.OrgChart.Properties;
 using ListItemExtensions;
-using OrgChartCaching2;
+using OrgChartCaching;
 using OrgChartData;
 
 namespace ListProvisioning

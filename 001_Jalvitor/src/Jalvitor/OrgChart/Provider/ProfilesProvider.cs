@@ -6,7 +6,7 @@ using Microsoft.SharePoint;
 using Jalvitor.OrgChart.Exceptions;
 using Jalvitor.OrgChart.Extensions;
 using Jalvitor.OrgChart.Model;
-using OrgChartCaching2;
+using OrgChartCaching;
 using OrgChartData;
 using UserExtensions;
 using UserProfileServiceAccess;

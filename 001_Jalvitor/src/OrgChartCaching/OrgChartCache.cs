@@ -14,7 +14,7 @@ using UserExtensions;
 using OrgChartExtensions;
 using StringExtensions;
 
-namespace OrgChartCaching2
+namespace OrgChartCaching
 
 {
 

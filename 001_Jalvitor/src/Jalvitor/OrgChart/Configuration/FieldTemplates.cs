@@ -1,4 +1,4 @@
-namespace ex2NJcedIPASRDF4PN
+namespace Jalvitor.OrgChart.Configuration
 {
     /// <summary>
     /// Holds only the field-title placeholder constant. Instances carry no state.
