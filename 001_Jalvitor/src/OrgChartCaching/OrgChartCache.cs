@@ -15,37 +15,19 @@ using OrgChartExtensions;
 using StringExtensions;
 
 namespace OrgChartCaching
-
 {
-
-
-
     /// <summary>
     /// Caches org chart people and groups in the ASP.NET cache per configuration and current user,
     /// and also keeps the first loaded result on the instance, so later calls on the same instance
     /// skip the shared cache.
     /// </summary>
     class OrgChartCache
-
     {
-
-
-
-
-
         protected const string TreeSearchCachePrefix = "OrgChartTreeSearchCache";
-
-
 
         private const string WithoutSubordinateMarker = "#without subordinate#";
 
-
-
         private const string RootMarker = "#root#";
-
-
-
-
 
         /// <summary>
         /// Leaf entries are grouped under their manager only when the level passed to BuildGroupId
@@ -53,88 +35,27 @@ namespace OrgChartCaching
         /// </summary>
         private const int GroupingLevelThreshold = 2;
 
-
-
         private const string UsersCachePrefix = "OrgChartUsers";
-
-
 
         protected EvaluationClient Client;
 
-
-
-
-
-
-
         protected Dictionary<string, PersonInfo> CachedPersons;
-
-
-
 
         protected GroupsAndPersons CachedGroupsAndPersons;
 
-
-
-
-
-
-
-
-
-
-
-
-
         private OrgChartConfiguration configuration;
 
-
-
-
-
         public OrgChartConfiguration Configuration
-
-
-
         {
-
-
-
             get
-
-
-
             {
-
-
-
                 return configuration;
-
-
-
             }
-
-
-
             set
-
-
-
             {
-
-
-
                 configuration = value;
-
-
-
             }
-
-
-
         }
-
-
 
         private bool? isCacheEnabled;
 
@@ -149,290 +70,89 @@ namespace OrgChartCaching
         }
 
         public OrgChartCache()
-
         {
-
             Client = new EvaluationClient();
-
         }
 
-
-
-
-
-
-
-
-
-
-
         /// <summary>
-
-
-
         /// Store data which required to build tree using
-
-
-
         /// Telerik.Web.UI.OrgChartNode.CreateNodes(products, Page);
-
-
-
         /// Data contains only nodes which are in the root
-
-
-
         /// </summary>
-
-
-
         private string GetTreeSearchCacheKey()
-
-
-
         {
-
-
-
             // The key combines the configuration key and the current login, so each user and each
             // web part configuration gets its own entry.
             var userLogin = WebUserExtensions.GetCurrentUserLogin(SPContext.Current.Web).Replace('\\', '_');
 
-
-
-
-
-
-
             return string.Format(NativeMemoryHelper.DecodePayloadString(3434), NativeMemoryHelper.DecodePayloadString(3460), Configuration.ConfigKey, userLogin);
-
-
-
         }
-
-
-
-
-
-
-
-
-
-
 
         /// <summary>
-
-
-
         /// Store complete users data
-
-
-
         /// </summary>
-
-
-
         private string GetUsersCacheKey()
-
-
-
         {
-
-
-
             var userLogin = WebUserExtensions.GetCurrentUserLogin(SPContext.Current.Web).Replace('\\', '_');
 
-
-
-
-
-
-
             return String.Format(NativeMemoryHelper.DecodePayloadString(3510), NativeMemoryHelper.DecodePayloadString(3536), Configuration.ConfigKey, userLogin);
-
-
-
         }
 
-
-
-
-
-
-
         public void PushTreeSearchData(IEnumerable<OrgChartNode> orgChartNodes)
-
-
-
         {
-
-
-
             // Nothing is cached unless this check passes.
             if (NativeMemoryHelper.VerifyPayloadHeader(40))
-
-
-
             {
-
-
                 var persons = new List<PersonInfo>();
 
-
-
-
-
-
-
                 foreach (var root in orgChartNodes)
-
-
-
                 {
-
-
-
                     // Only the group items of each top-level node are collected, and each one is
                     // tagged with that node's path.
                     foreach (var gi in root.GroupItems)
-
-
-
                     {
-
-
                         var person = (PersonInfo)gi.DataItem;
-
-
 
                         // This sets the path on the PersonInfo objects the chart nodes hold, not
                         // on copies made here.
                         person.HierarchicalId = OrgChartNodeExtensions.GetNodePath(root);
 
-
-
                         persons.Add(person);
-
-
-
                     }
-
-
-
                 }
-
-
-
-
-
-
 
                 // Cache.Add does not replace an existing entry, so the old one is removed first.
                 HttpContext.Current.Cache.Remove(GetTreeSearchCacheKey());
 
-
-
                 HttpContext.Current.Cache.Add(GetTreeSearchCacheKey(), persons, null, GetCacheExpiration(), Cache.NoSlidingExpiration, CacheItemPriority.Normal, null);
-
-
-
             }
-
-
-
         }
 
-
-
-
-
-
-
         public List<PersonInfo> FindEmployeesInTree(string query)
-
-
-
         {
-
-
             var result = new List<PersonInfo>();
-
-
-
-
-
-
 
             var cachedData = HttpContext.Current.Cache.Get(GetTreeSearchCacheKey());
 
-
-
             // A missing entry is logged, and the search then returns an empty list.
             if (cachedData == null)
-
-
                 Logger.LogWarning(NativeMemoryHelper.DecodePayloadString(3566));
 
-
-
             var persons = cachedData != null ? (IEnumerable<PersonInfo>)cachedData :
-
-
-
                 new List<PersonInfo>();
 
-
-
             foreach (var res in persons)
-
-
-
             {
-
-
-
                 // A person matches when the query appears, ignoring case, in any one of these
                 // seven fields.
                 if (MatchesQuery(res, query))
-
-
-
                 {
-
-
-
                     result.Add(res);
-
-
-
                 }
-
-
-
             }
 
-
-
-
-
-
-
             return result;
-
-
-
         }
-
-
-
-
-
-
-
-
-
-
-
 
         /// <summary>
         /// A person matches when the query appears, ignoring case, in any one of these seven
@@ -441,597 +161,190 @@ namespace OrgChartCaching
         protected static bool MatchesQuery(PersonInfo res, string query)
         {
             return StringExtensions2.ContainsIgnoreCase(res.FullName, query)
-
-
-
                     || StringExtensions2.ContainsIgnoreCase(res.Department, query)
-
-
-
                     || StringExtensions2.ContainsIgnoreCase(res.Title, query)
-
-
-
                     || StringExtensions2.ContainsIgnoreCase(res.Office, query)
-
-
-
                     || StringExtensions2.ContainsIgnoreCase(res.WorkEmail, query)
-
-
-
                     || StringExtensions2.ContainsIgnoreCase(res.WorkPhone, query)
-
-
-
                     || StringExtensions2.ContainsIgnoreCase(res.CellPhone, query);
         }
 
         /// <summary>
-
-
-
         /// Recursive function which finds all subordinates of user with userId
-
-
-
         /// </summary>
-
-
-
         /// <param name="userId"></param>
-
-
-
         protected void AddSubordinateUsers(Dictionary<string, PersonInfo> usersToInit, ILookup<string, PersonInfo> usersLookup, string userId)
-
-
-
         {
-
-
             // An ILookup yields an empty sequence for a missing key, so a user with no
             // subordinates ends the recursion.
             foreach (var x in usersLookup[userId])
-
-
-
             {
-
-
-
                 // Already added users are skipped, which prevents duplicates and stops endless
                 // recursion on a cycle of manager links.
                 if (!usersToInit.ContainsKey(x.Id))
-
-
-
                 {
-
-
-
                     usersToInit.Add(x.Id, x);
 
-
-
                     AddSubordinateUsers(usersToInit, usersLookup, x.Id);
-
-
-
                 }
-
-
-
             }
-
-
-
         }
 
-
-
-
-
-
-
         protected void InitializeGroupHierarchy(Dictionary<string, PersonInfo> usersToInit, Dictionary<string, OrgChartGroup> groupsToInit, ILookup<string, PersonInfo> personsLookup,
-
-
-
             PersonInfo person, PersonInfo parentPerson, IEnumerable<PersonInfo> childPersons, int hierarchyLevel)
-
-
-
         {
-
-
             if (NativeMemoryHelper.VerifyPayloadHeader(44))
             {
                 var childrenWithSubordinates = childPersons.Select(x => new KeyValuePair<PersonInfo, IEnumerable<PersonInfo>>(x, personsLookup[x.Id]));
 
-
-
-
-
-
-
                 // Leaf entries that share a group all get the same group, so GroupID may point to
                 // a group created for a sibling.
                 var group = GetOrCreateGroup(groupsToInit,
-
-
-
                     childPersons.Count(), person, parentPerson, hierarchyLevel);
-
-
 
                 person.GroupID = group.Id;
 
-
-
-
-
-
-
                 foreach (var child in childrenWithSubordinates)
-
-
-
                 {
-
-
-
                     var childPerson = child.Key;
-
-
 
                     var childSubordinates = child.Value;
 
-
-
-
-
-
-
                     // A child reached earlier through another path is not processed again.
                     if (!usersToInit.ContainsKey(childPerson.Id))
-
-
-
                     {
-
-
-
                         usersToInit.Add(childPerson.Id, childPerson);
-
-
 
                         var subordinatesCount = childSubordinates.Count();
 
-
-
                         var childLevel = 0;
 
-
-
                         if (subordinatesCount == 0)
-
-
-
                         {
-
-
-
                             // A leaf child's level is the number of leaf siblings. With three
                             // leaves under one manager each gets 3, which is above the threshold,
                             // so they share one group. With two leaves each gets 2, and each gets
                             // its own group. Children with subordinates keep 0.
                             childLevel = childrenWithSubordinates.Where(x => x.Value.Count() == 0).Count();
-
-
-
                         }
 
-
-
                         InitializeGroupHierarchy(usersToInit, groupsToInit, personsLookup,
-
-
-
                             childPerson, person, childSubordinates, childLevel);
-
-
-
                     }
-
-
-
                 }
-
-
-
             }
-
-
-
         }
 
-
-
-
-
-
-
         protected string BuildGroupId(bool hasChilds, PersonInfo person, PersonInfo parentPerson, int hierarchyLevel)
-
-
-
         {
-
-
             var isRoot = parentPerson == null;
-
-
 
             // Leaf, non-root entries above the threshold get an id built from the parent plus a
             // marker, so they collapse into one group per parent.
             if (!hasChilds && !isRoot && hierarchyLevel > GroupingLevelThreshold)
-
-
-
             {
-
-
-
                 return string.Format(NativeMemoryHelper.DecodePayloadString(3616), parentPerson.Id, parentPerson.Manager, NativeMemoryHelper.DecodePayloadString(3642));
-
-
-
             }
-
-
-
-
-
-
 
             return string.Format(NativeMemoryHelper.DecodePayloadString(3688), person.Id, person.Manager);
-
-
-
         }
 
-
-
-
-
-
-
         private string BuildParentGroupId(PersonInfo person, PersonInfo parentPerson)
-
-
-
         {
-
-
-
             var isRoot = parentPerson == null;
 
-
-
             if (!isRoot)
-
-
-
             {
-
-
-
                 return String.Format(NativeMemoryHelper.DecodePayloadString(3706), parentPerson.Id, parentPerson.Manager);
-
-
-
             }
-
-
-
-
-
-
 
             // Root entries have an empty parent group id.
             return String.Empty;
-
-
-
         }
 
-
-
-
-
-
-
         /// <summary>
-
-
-
         /// Check if such group is already exists, otherwise create new group
-
-
-
         /// </summary>
-
-
-
         /// <param name="groupsToInit"></param>
-
-
-
         /// <param name="childs"></param>
-
-
-
         /// <param name="person"></param>
-
-
-
         /// <param name="parentPerson"></param>
-
-
-
         protected OrgChartGroup GetOrCreateGroup(Dictionary<string, OrgChartGroup> groupsToInit, int childs, PersonInfo person, PersonInfo parentPerson, int hierarchyLevel)
-
-
-
         {
-
-
-
             var hasChilds = childs != 0;
 
-
             var groupId = BuildGroupId(hasChilds, person, parentPerson, hierarchyLevel);
-
-
 
             // The first caller for an id fixes its ParentId, and later callers reuse that group
             // unchanged.
             if (groupsToInit.ContainsKey(groupId))
-
-
-
             {
-
-
-
                 return groupsToInit[groupId];
-
-
-
             }
-
-
-
-
-
-
 
             var parentGroupId = BuildParentGroupId(person, parentPerson);
 
-
-
-
-
-
-
             var group = new OrgChartGroup
-
-
-
             {
-
-
-
                 Id = groupId,
-
-
-
                 ParentId = parentGroupId
-
-
-
             };
-
-
-
-
-
-
 
             groupsToInit.Add(groupId, group);
 
-
-
-
-
-
-
             return group;
-
-
-
         }
-
-
-
-
-
-
 
         /// <summary>
         /// Expiry is 02:00 on the next calendar day in local time. A call at 23:30 expires 2.5
         /// hours later. A call at 01:00 expires 25 hours later, not at 02:00 that same night.
         /// </summary>
         protected DateTime GetCacheExpiration()
-
-
-
         {
-
-
-
             var tomorrow = DateTime.Now.AddDays(1);
 
-
-
             return new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 2, 0, 0);
-
-
-
         }
-
-
-
-
-
-
 
         /// <summary>
         /// Every condition must match, so an empty dictionary matches everyone. Comparisons ignore
         /// case, and any other key throws NotSupportedException.
         /// </summary>
         protected bool MatchesConditions(PersonInfo person, Dictionary<string, string> conditions)
-
-
-
         {
-
-
             foreach (var condition in conditions)
-
-
-
             {
-
-
-
                 var key = condition.Key;
 
-
-
                 if (key == NativeMemoryHelper.DecodePayloadString(3724))
-
-
-
                 {
-
-
-
                     if (!person.Id.Equals(condition.Value, StringComparison.OrdinalIgnoreCase))
-
-
-
                     {
-
-
-
                         return false;
-
-
-
                     }
-
-
-
                 }
-
-
-
                 else if (key == NativeMemoryHelper.DecodePayloadString(3732))
-
-
-
                 {
-
-
-
                     if (!person.Title.Equals(condition.Value, StringComparison.OrdinalIgnoreCase))
-
-
-
                     {
-
-
-
                         return false;
-
-
-
                     }
-
-
-
                 }
-
-
-
                 else if (key == NativeMemoryHelper.DecodePayloadString(3752))
-
-
-
                 {
-
                     if (!person.Department.Equals(condition.Value, StringComparison.OrdinalIgnoreCase))
-
-
-
                     {
-
-
-
                         return false;
-
-
-
                     }
-
-
-
                 }
-
-
-
                 else
-
-
-
                 {
-
-
-
                     throw new NotSupportedException(NativeMemoryHelper.DecodePayloadString(3776));
-
-
-
                 }
-
-
-
             }
 
-
-
-
-
-
-
             return true;
-
-
-
         }
-
 
         /// <summary>
         /// The base class returns an empty set, and LoadPersons still caches it until the next
@@ -1235,5 +548,4 @@ namespace OrgChartCaching
             HttpContext.Current.Cache.Remove(GetUsersCacheKey());
         }
     }
-
 }
