@@ -20,7 +20,7 @@ namespace Jalvitor.OrgChart.Tests
         /// Saves a list configuration through the service, which provisions the list with the
         /// demo people, and creates its provider as the control does.
         /// </summary>
-        private static IOrgChartService NewList(string filtrationRule = null, string rootNodeRule = null)
+        private static IOrgChartDataProvider NewList(string filtrationRule = null, string rootNodeRule = null)
         {
             TestSite.Open();
             var service = new OrgChartService();
@@ -34,7 +34,7 @@ namespace Jalvitor.OrgChart.Tests
             return DataProviderFactory.Create(service.GetConfiguration("chart"));
         }
 
-        private static IOrgChartService NewProfiles(params string[] people)
+        private static IOrgChartDataProvider NewProfiles(params string[] people)
         {
             var url = TestSite.Open();
             using (var site = new SPSite(url))
@@ -95,7 +95,7 @@ namespace Jalvitor.OrgChart.Tests
             var henry = Named(persons, "Henry Walsh").Id;
 
             var item = new OrgChartItem();
-            item.FieldValues.Add(new OrgChartFieldValue { FieldMapping = provider.Configuration.GetFieldMapppingByInternalName("Title"), Value = "Ivy Novak" });
+            item.FieldValues.Add(new OrgChartFieldValue { FieldMapping = provider.Configuration.GetFieldMappingByInternalName("Title"), Value = "Ivy Novak" });
             item.FieldValues.Add(new OrgChartFieldValue { FieldMapping = provider.Configuration.ItemManagerMapping, Value = alice });
             provider.AddNewPerson(item);
             var edited = provider.GetOrgChartItemById(henry);

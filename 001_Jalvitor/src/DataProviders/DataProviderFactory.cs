@@ -9,7 +9,7 @@ namespace DataProviders
 {
     internal static class DataProviderFactory
     {
-        public static IOrgChartService Create(OrgChartConfiguration config)
+        public static IOrgChartDataProvider Create(OrgChartConfiguration config)
         {
             switch (config.DataProviderType)
             {
@@ -23,12 +23,12 @@ namespace DataProviders
             }
         }
 
-        public static IOrgChartService CreateListProvider(OrgChartConfiguration config)
+        public static IOrgChartDataProvider CreateListProvider(OrgChartConfiguration config)
         {
-            return new ListIdGenerator { Configuration = config };
+            return new ListProvider { Configuration = config };
         }
 
-        public static IOrgChartService CreateProfilesProvider(OrgChartConfiguration config)
+        public static IOrgChartDataProvider CreateProfilesProvider(OrgChartConfiguration config)
         {
             // Takes the web URL from the current context, so it needs a live SharePoint request.
             return new ProfilesProvider(SPContext.Current.Web.Url, config.IsCacheEnabled) { Configuration = config };

@@ -17,12 +17,12 @@ namespace Filtering
             {
                 if (String.IsNullOrEmpty(value)) return true;
 
-                var s1 = filter.IndexOf('\'');
-                var s2 = filter.LastIndexOf('\'');
+                var firstQuote = filter.IndexOf('\'');
+                var lastQuote = filter.LastIndexOf('\'');
 
-                var imgDate = filter.Substring(s1 + 1, s2 - s1 - 1);
+                var quotedValue = filter.Substring(firstQuote + 1, lastQuote - firstQuote - 1);
 
-                return StringExtensions2.ContainsIgnoreCase(value, imgDate);
+                return StringExtensions2.ContainsIgnoreCase(value, quotedValue);
             }
         }
     }

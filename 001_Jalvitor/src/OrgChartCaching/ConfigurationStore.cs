@@ -29,7 +29,7 @@ namespace OrgChartCaching
             try
             {
                 // Example: config key "Chart1" gives property key "JalvitorOrgChartChart1".
-                var key = string.Format("JalvitorOrgChart{0}", configKey);
+                var key = string.Format(KeyFormat, configKey);
 
                 // A cache hit returns the same object every time, so changes a caller makes to it
                 // are seen by later loads from this instance.
@@ -116,7 +116,7 @@ namespace OrgChartCaching
                             // serialization fails.
                             web.AllowUnsafeUpdates = true;
 
-                            var key = String.Format("JalvitorOrgChart{0}", configKey);
+                            var key = String.Format(KeyFormat, configKey);
 
                             var serialized = string.Empty;
 
@@ -177,7 +177,7 @@ namespace OrgChartCaching
 
             if (needsList)
             {
-                configuration.ListDataSourceSettings.ListId = ListIdGenerator.CreateListId(configuration);
+                configuration.ListDataSourceSettings.ListId = ListProvider.CreateListId(configuration);
             }
         }
 

@@ -3,10 +3,10 @@ namespace OrgChartCollapse
     using Jalvitor.OrgChart.Configuration;
 
     internal class OrgChartCollapseConfigurator
-        : Versioning.IVersionedResult
+        : Versioning.IUpgradeStep
     {
 
-        public string ResultVersion
+        public string Version
         {
             get
             {
@@ -17,7 +17,7 @@ namespace OrgChartCollapse
         /// <summary>
         /// Loads the configuration for the key, switches on branch collapsing and saves it back.
         /// </summary>
-        public void ValidateResult(string configurationKey)
+        public void Upgrade(string configurationKey)
         {
             OrgChartCaching.ConfigurationStore configurationStore = new OrgChartCaching.ConfigurationStore();
             OrgChartConfiguration configuration = configurationStore.LoadConfiguration(configurationKey);

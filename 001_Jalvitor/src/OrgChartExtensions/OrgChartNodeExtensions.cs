@@ -25,7 +25,7 @@ namespace OrgChartExtensions
                 path.Add(parentNode.Nodes.IndexOf(childNode).ToString());
                 
                 childNode = parentNode;
-                IOrgChartNodeContainer obj = parentNode.Parent;
+                IOrgChartNodeContainer container = parentNode.Parent;
                 parentNode = parentNode.Parent as OrgChartNode;
 
                 // if parent node has no parentNode - try convert to RadOrgChart object
@@ -33,7 +33,7 @@ namespace OrgChartExtensions
                 {
                     // Keeps the container above the topmost node so that node's index in the chart
                     // can be added.
-                    root = obj as RadOrgChart;
+                    root = container as RadOrgChart;
                 }
             }
 
@@ -54,9 +54,7 @@ namespace OrgChartExtensions
             }
             path.Reverse();
 
-            var segments = path.ToArray();
-
-            return string.Join(".", segments);
+            return string.Join(".", path);
         }
     }
 }

@@ -10,16 +10,16 @@ namespace OrgChartSorting
 {
     internal static class VersionSorter
     {
-        public static IOrderedEnumerable<IVersionedResult> GetSortedUpgradeSteps(string version)
+        public static IOrderedEnumerable<IUpgradeStep> GetSortedUpgradeSteps(string version)
         {
-            List<IVersionedResult> availileUpgrades = new List<IVersionedResult>();
+            List<IUpgradeStep> availableUpgrades = new List<IUpgradeStep>();
 
             // Add new upgrade steps here; those not above the installed version (null: none yet) are left out.
-            availileUpgrades.Add(new OrgChartCollapseConfigurator()); //create upgarde class
+            availableUpgrades.Add(new OrgChartCollapseConfigurator()); // the upgrade step classes
           
-            // Steps run in ascending ResultVersion compared as strings, not numerically, so "10.0"
+            // Steps run in ascending Version compared as strings, not numerically, so "10.0"
             // sorts before "9.0"; the installed version is compared the same way.
-            return availileUpgrades.Where(x => version == null || string.Compare(x.ResultVersion, version) > 0).OrderBy(x => x.ResultVersion);
+            return availableUpgrades.Where(x => version == null || string.Compare(x.Version, version) > 0).OrderBy(x => x.Version);
         }
     }
 }

@@ -33,10 +33,10 @@ namespace OrgChartVersionUpgrade
             var lastInstalledVersion = GetLastInstalledVersion(SPContext.Current.Web, configKey);
 
             //check versions
-            bool upgradeRequired = fileVersion.Equals(lastInstalledVersion, StringComparison.OrdinalIgnoreCase);
+            bool isUpToDate = fileVersion.Equals(lastInstalledVersion, StringComparison.OrdinalIgnoreCase);
             // True when the stored version matches the assembly file version, ignoring case; then
             // nothing runs. A missing entry reads as null, which never matches.
-            if (upgradeRequired)
+            if (isUpToDate)
                 return; //same version, do nothing
 
             //th site url required to open site with memeber access list
@@ -50,7 +50,7 @@ namespace OrgChartVersionUpgrade
                 using (SPWeb web = site.OpenWeb())
                 {
                     //get required upgardes
-                    IEnumerable<IVersionedResult> upgrades = VersionSorter.GetSortedUpgradeSteps(lastInstalledVersion);
+                    IEnumerable<IUpgradeStep> upgrades = VersionSorter.GetSortedUpgradeSteps(lastInstalledVersion);
 
                     // With no steps to run, the assembly version is stored directly.
                     if (upgrades.Count() == 0)
@@ -61,14 +61,14 @@ namespace OrgChartVersionUpgrade
                     else
                     {
                         //apply pending upgrades
-                        foreach (IVersionedResult versionUpgrade in VersionSorter.GetSortedUpgradeSteps(lastInstalledVersion))
+                        foreach (IUpgradeStep versionUpgrade in VersionSorter.GetSortedUpgradeSteps(lastInstalledVersion))
                         {
                             try
                             {
-                                versionUpgrade.ValidateResult(configKey);
+                                versionUpgrade.Upgrade(configKey);
                                 // The version is stored after each step returns, so a later
                                 // failure leaves the last completed step recorded.
-                                SaveLastInstalledVersion(web, configKey, versionUpgrade.ResultVersion);
+                                SaveLastInstalledVersion(web, configKey, versionUpgrade.Version);
                             }
                             catch(Exception e)
                             {

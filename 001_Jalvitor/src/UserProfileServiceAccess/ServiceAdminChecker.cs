@@ -16,7 +16,7 @@ namespace UserProfileServiceAccess {
         /// True only when an access entry for this user grants the ViewPage right; false when no
         /// service application is found or no entry matches.
         /// </summary>
-        public static bool UserHasCentralAdminRight(string e) {
+        public static bool UserHasCentralAdminRight(string userLogin) {
             SPServiceApplication serviceApplication = GetServiceApplication(ServiceApplicationName);
             if (serviceApplication == null) {
                 return false;
@@ -25,14 +25,14 @@ namespace UserProfileServiceAccess {
             SPCentralAdministrationSecurity security = serviceApplication.GetAdministrationAccessControl();
             var acl = security.ToAcl();
 
-            global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights requiredRight = GetRequiredRight();
+            SPCentralAdministrationRights requiredRight = GetRequiredRight();
             foreach (var ace in acl) {
                 var principalName = StringExtensions2.LastSegment(ace.PrincipalName);
-                var userName = StringExtensions2.LastSegment(e);
-                var isSameUser = principalName.Equals(userName, System.StringComparison.OrdinalIgnoreCase);
+                var userName = StringExtensions2.LastSegment(userLogin);
+                var isSameUser = principalName.Equals(userName, StringComparison.OrdinalIgnoreCase);
                 // Checked as a flag, so an entry granting ViewPage together with other rights
                 // still counts.
-                var hasRight = EnumExtensionMethods.IsFlagSet((Enum)ace.GrantRightsMask, (Enum)requiredRight);
+                var hasRight = EnumExtensionMethods.IsFlagSet(ace.GrantRightsMask, requiredRight);
 
                 if (isSameUser) {
                     if (hasRight) {
@@ -46,18 +46,18 @@ namespace UserProfileServiceAccess {
             return false;
         }
 
-        private static global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights GetRequiredRight() {
+        private static SPCentralAdministrationRights GetRequiredRight() {
             // Enum.Parse throws ArgumentException if no member has this name.
-            return (global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights)System.Enum.Parse(typeof(global::Microsoft.SharePoint.Administration.AccessControl.SPCentralAdministrationRights), "ViewPage");
+            return (SPCentralAdministrationRights)Enum.Parse(typeof(SPCentralAdministrationRights), "ViewPage");
         }
 
-        private static SPServiceApplication GetServiceApplication(string e) {
+        private static SPServiceApplication GetServiceApplication(string name) {
             try {
-                var spApps = global::Microsoft.SharePoint.SPContext.Current.Site.WebApplication.ServiceApplicationProxyGroup.Proxies;
-                var matchingProxies = spApps.Where((e1) => e1.Name.Equals(e));
+                var proxies = Microsoft.SharePoint.SPContext.Current.Site.WebApplication.ServiceApplicationProxyGroup.Proxies;
+                var matchingProxies = proxies.Where(x => x.Name.Equals(name));
                 var proxyCount = matchingProxies.Count();
                 if (proxyCount == 0) {
-                    Logger.LogError(string.Format("Service application '{0}' not found.", e));
+                    Logger.LogError(string.Format("Service application '{0}' not found.", name));
                     return null;
                 } else if (proxyCount > 1) {
                     Logger.LogWarning(string.Format("There are multiple service application proxies tied to this web application with name '{0}'. Registry SPServiceApplicationProxy.Instance returned. ", matchingProxies.First().Name));
@@ -72,7 +72,7 @@ namespace UserProfileServiceAccess {
                 return application;
             }
             catch (Exception exc) {
-                Logger.LogError(string.Format("Error occured while getting list of service applications with name '{0}'.", e), exc);
+                Logger.LogError(string.Format("Error occured while getting list of service applications with name '{0}'.", name), exc);
                 return null;
             }
         }

@@ -138,7 +138,7 @@ namespace Jalvitor.OrgChart.Configuration
         /// </summary>
         /// <param name="fieldInternalName">Name of the field internal.</param>
         /// <returns></returns>
-        public FieldMapping GetFieldMapppingByInternalName(string fieldInternalName)
+        public FieldMapping GetFieldMappingByInternalName(string fieldInternalName)
         {
             // A null argument matches nothing and yields null. Any entry whose InternalFieldName
             // is null makes the search throw before a match is reached.
@@ -149,7 +149,7 @@ namespace Jalvitor.OrgChart.Configuration
         /// </summary>
         /// <param name="orgChartName">Name of the org chart.</param>
         /// <returns></returns>
-        public FieldMapping GetFieldMapppingByOrgChartName(string orgChartName)
+        public FieldMapping GetFieldMappingByOrgChartName(string orgChartName)
         {
             // Any entry with a null OrgChartFieldName makes this throw before a later match is
             // reached. Comparison ignores case.

@@ -50,8 +50,7 @@ namespace Jalvitor.OrgChart.Extensions
         /// </summary>
         public static OrgChartFieldValue FirstMatchingFieldValue(this IEnumerable<OrgChartFieldValue> source)
         {
-            var output = source.FirstOrDefault(HasLoginName);
-            return output;
+            return source.FirstOrDefault(HasLoginName);
         }
 
         #region PersonInfo
@@ -65,18 +64,18 @@ namespace Jalvitor.OrgChart.Extensions
         {
             PersonInfo output = new PersonInfo();
 
-            output.Id = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.id);
-            output.FullName = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.FullName);
-            output.Manager = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.ManagerType);
-            output.Title = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.Job_x0020_Title);
-            output.Department = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.Department);             
+            output.Id = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.Login);
+            output.FullName = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.FullName);
+            output.Manager = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.Manager);
+            output.Title = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.JobTitle);
+            output.Department = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.Department);             
 
-            output.ImageUrl = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.SPS_x002d_Picture);
-            output.ProfileUrl = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.picture);
-            output.WorkEmail = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.WorkEmail);
+            output.ImageUrl = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.PhotoUrl);
+            output.ProfileUrl = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.ProfileUrl);
+            output.WorkEmail = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.Email);
 
-            output.CellPhone = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.CellPhone);
-            output.Office = GetInternalNameValueForProField(spListItem, fieldsMapping, Translate.Office);
+            output.CellPhone = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.WorkPhone);
+            output.Office = GetItemValueByOrgChartName(spListItem, fieldsMapping, FieldConstants.Office);
             return output;
         }
 
@@ -85,17 +84,17 @@ namespace Jalvitor.OrgChart.Extensions
         /// <summary>
         /// Overwrites these properties with the item's values, looked up by internal name.
         /// </summary>
-        public static void ApplyItemValues(this PersonInfo person, OrgChartItem person1)
+        public static void ApplyItemValues(this PersonInfo person, OrgChartItem item)
         {
-            person.FullName = person1.GetStringValueByInternalName(Translate.Person);
-            person.FirstName = person1.GetStringValueByInternalName(Translate.First_x0020_name);
-            person.LastName = person1.GetStringValueByInternalName(Translate.Last_x0020_name);
-            person.Title = person1.GetStringValueByInternalName(Translate.Title);
-            person.Department = person1.GetStringValueByInternalName(Translate.Position);
-            person.WorkEmail = person1.GetStringValueByInternalName(Translate.Work_x0020_email);
-            person.CellPhone = person1.GetStringValueByInternalName(Translate.Cellular_x0020_phone);
-            person.WorkPhone = person1.GetStringValueByInternalName(Translate.Work_x0020_phone);
-            person.Office = person1.GetStringValueByInternalName(Translate.Location);
+            person.FullName = item.GetStringValueByInternalName(Translate.Person);
+            person.FirstName = item.GetStringValueByInternalName(Translate.First_x0020_name);
+            person.LastName = item.GetStringValueByInternalName(Translate.Last_x0020_name);
+            person.Title = item.GetStringValueByInternalName(Translate.Title);
+            person.Department = item.GetStringValueByInternalName(Translate.Position);
+            person.WorkEmail = item.GetStringValueByInternalName(Translate.Work_x0020_email);
+            person.CellPhone = item.GetStringValueByInternalName(Translate.Cellular_x0020_phone);
+            person.WorkPhone = item.GetStringValueByInternalName(Translate.Work_x0020_phone);
+            person.Office = item.GetStringValueByInternalName(Translate.Location);
         }
 
         #endregion
@@ -104,24 +103,24 @@ namespace Jalvitor.OrgChart.Extensions
         {
             PersonInfo output = new PersonInfo();
 
-            output.FullName = userProfile[PropertyConstants.PreferredName].toString();
-            output.FirstName = userProfile[PropertyConstants.FirstName].toString();
-            output.LastName = userProfile[PropertyConstants.LastName].toString();
-            output.Department = userProfile[PropertyConstants.Department].toString();
-            output.Title = userProfile[PropertyConstants.Title].toString();
+            output.FullName = userProfile[PropertyConstants.PreferredName].ToStringOrEmpty();
+            output.FirstName = userProfile[PropertyConstants.FirstName].ToStringOrEmpty();
+            output.LastName = userProfile[PropertyConstants.LastName].ToStringOrEmpty();
+            output.Department = userProfile[PropertyConstants.Department].ToStringOrEmpty();
+            output.Title = userProfile[PropertyConstants.Title].ToStringOrEmpty();
             // Id and Manager are lower-cased so they compare consistently with other lower-cased
             // ids.
-            output.Id = userProfile[PropertyConstants.AccountName].toString().ToLower();
-            output.Manager = userProfile[PropertyConstants.Manager].toString().ToLower();
+            output.Id = userProfile[PropertyConstants.AccountName].ToStringOrEmpty().ToLower();
+            output.Manager = userProfile[PropertyConstants.Manager].ToStringOrEmpty().ToLower();
             // Every "thumb_" in the picture address becomes "MThumb_" (case-sensitive), e.g.
             // "p_thumb_a.jpg" gives "p_MThumb_a.jpg".
-            output.ImageUrl = userProfile[PropertyConstants.PictureURL].toString().Replace("thumb_", "MThumb_");
+            output.ImageUrl = userProfile[PropertyConstants.PictureURL].ToStringOrEmpty().Replace("thumb_", "MThumb_");
             // PersonalUrl can be null, and then the profile link is empty.
             output.ProfileUrl = (userProfile.PersonalUrl != null) ? userProfile.PersonalUrl.ToString() : string.Empty;
-            output.CellPhone = userProfile[PropertyConstants.CellPhone].toString();
-            output.WorkPhone = userProfile[PropertyConstants.WorkPhone].toString();
-            output.WorkEmail = userProfile[PropertyConstants.WorkEmail].toString();
-            output.Office = userProfile[PropertyConstants.Office].toString();
+            output.CellPhone = userProfile[PropertyConstants.CellPhone].ToStringOrEmpty();
+            output.WorkPhone = userProfile[PropertyConstants.WorkPhone].ToStringOrEmpty();
+            output.WorkEmail = userProfile[PropertyConstants.WorkEmail].ToStringOrEmpty();
+            output.Office = userProfile[PropertyConstants.Office].ToStringOrEmpty();
             return output;
         }
 
@@ -151,14 +150,14 @@ namespace Jalvitor.OrgChart.Extensions
             {
                 var value = new OrgChartFieldValue()
                 {
-                    Value = userProfile[mapping.InternalFieldName].toString(),
+                    Value = userProfile[mapping.InternalFieldName].ToStringOrEmpty(),
                     FieldMapping = mapping
                 };
 
                 // Only the Id mapping is lower-cased, to match the lower-cased Ids built from
                 // profiles. This name check is case-sensitive, unlike the mapping lookup by name
                 // below.
-                if (mapping.OrgChartFieldName.Equals(Translate.Id))
+                if (mapping.OrgChartFieldName.Equals(FieldConstants.Login))
                 {
                     value.Value = value.Value.ToLower();
                 }
@@ -176,7 +175,7 @@ namespace Jalvitor.OrgChart.Extensions
                 var value = new OrgChartFieldValue()
                 {
                     FieldMapping = mapping,
-                    Value = GetInternalNameValueForSpUrlField(spListItem, mapping)
+                    Value = GetItemValue(spListItem, mapping)
                 };
                 values.Add(value);
             }
@@ -189,7 +188,7 @@ namespace Jalvitor.OrgChart.Extensions
         /// Returns an empty string when the mapping, its internal name or the cell value is null.
         /// Otherwise the value is turned into a plain string according to the field type.
         /// </summary>
-        private static string GetInternalNameValueForSpUrlField(SPListItem spListItem, FieldMapping mapping)
+        private static string GetItemValue(SPListItem spListItem, FieldMapping mapping)
         {
             if (mapping == null || mapping.InternalFieldName == null)
             {
@@ -229,18 +228,17 @@ namespace Jalvitor.OrgChart.Extensions
 
         }
 
-        private static string GetInternalNameValueForProField(SPListItem spListItem, List<FieldMapping> fieldsMapping, string fieldMapping)
+        private static string GetItemValueByOrgChartName(SPListItem spListItem, List<FieldMapping> fieldsMapping, string orgChartFieldName)
         {
-            FieldMapping viewField = GetFieldMappingByViewField(fieldsMapping, fieldMapping);
-            return GetInternalNameValueForSpUrlField(spListItem, viewField);
+            FieldMapping mapping = GetFieldMappingByOrgChartName(fieldsMapping, orgChartFieldName);
+            return GetItemValue(spListItem, mapping);
         }
 
-        private static FieldMapping GetFieldMappingByViewField(List<FieldMapping> fieldsMapping, string orgChardFieldName)
+        private static FieldMapping GetFieldMappingByOrgChartName(List<FieldMapping> fieldsMapping, string orgChartFieldName)
         {
             // Returns the first mapping whose org chart name matches, ignoring case, or null when
-            // none does. A null result becomes an empty string in
-            // GetInternalNameValueForSpUrlField.
-            return fieldsMapping.FirstOrDefault(x => x.OrgChartFieldName.Equals(orgChardFieldName, StringComparison.OrdinalIgnoreCase));
+            // none does. A null result becomes an empty string in GetItemValue.
+            return fieldsMapping.FirstOrDefault(x => x.OrgChartFieldName.Equals(orgChartFieldName, StringComparison.OrdinalIgnoreCase));
         }
 
 
@@ -257,7 +255,7 @@ namespace Jalvitor.OrgChart.Extensions
             return list;
         }
 
-        private static string toString(this UserProfileValueCollection value)
+        private static string ToStringOrEmpty(this UserProfileValueCollection value)
         {
             // A property with no value gives an empty string, so the lower-casing and replace
             // calls that follow never get null.

@@ -50,8 +50,6 @@ namespace Jalvitor.OrgChart.OrgChartWebPart
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-
-            var obj = (OrgChartControl)FindControl("plum-org-chart-wp-control");
         }
 
         protected void SetUpAjaxManagerOnPage()

@@ -50,7 +50,7 @@ namespace Jalvitor.OrgChart.Pages
         protected Button SaveButton;
 
         private ConfigurationStore m_configurationStore;
-        private IOrgChartService m_dataProvider;
+        private IOrgChartDataProvider m_dataProvider;
         private OrgChartConfiguration m_config;
 
         public AddPersonPage()
@@ -58,7 +58,7 @@ namespace Jalvitor.OrgChart.Pages
             m_configurationStore = new ConfigurationStore();
         }
 
-        private IOrgChartService DataProvider
+        private IOrgChartDataProvider DataProvider
         {
             get
             {
@@ -258,7 +258,7 @@ namespace Jalvitor.OrgChart.Pages
                 // Each row's textbox carries its field's internal name as an attribute, which
                 // links the typed value back to its mapping.
                 string fieldInternalName = textbox.Attributes[FieldInternalNameParamName];
-                var fieldMapping = Config.GetFieldMapppingByInternalName(fieldInternalName);
+                var fieldMapping = Config.GetFieldMappingByInternalName(fieldInternalName);
                 OrgChartFieldValue ofv = new OrgChartFieldValue()
                 {
                     FieldMapping = fieldMapping,

@@ -44,7 +44,7 @@ namespace Jalvitor.OrgChart.Pages
             {
                 // Request[] looks in the query string, form, cookies and server variables, in that
                 // order.
-                return Page.Request["ConfigKey"];
+                return Page.Request[CONFIG_KEY];
             }
         }
 

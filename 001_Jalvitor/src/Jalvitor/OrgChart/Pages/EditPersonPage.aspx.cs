@@ -34,23 +34,23 @@ namespace Jalvitor.OrgChart.Pages
 
         private String ConfigKey => Page.Request[ConfigKeyParameter];
 
-        private ConfigurationStore mConfigManager;
+        private ConfigurationStore mConfigurationStore;
 
-        private IOrgChartService mDataManager;
+        private IOrgChartDataProvider mDataProvider;
 
         /// <summary>
         /// Creates the data service once per page instance from the configuration for ConfigKey,
         /// then reuses it for every later call in the request.
         /// </summary>
-        private IOrgChartService ConfigManager
+        private IOrgChartDataProvider DataProvider
         {
             get
             {
-                if(mDataManager != null)
-                    return mDataManager;
-                OrgChartConfiguration config = mConfigManager.LoadConfiguration(ConfigKey);
-                mDataManager = DataProviderFactory.Create(config);
-                return mDataManager;
+                if(mDataProvider != null)
+                    return mDataProvider;
+                OrgChartConfiguration config = mConfigurationStore.LoadConfiguration(ConfigKey);
+                mDataProvider = DataProviderFactory.Create(config);
+                return mDataProvider;
             }
         }
 
@@ -66,7 +66,7 @@ namespace Jalvitor.OrgChart.Pages
 
         public EditPersonPage()
         {
-            mConfigManager = new ConfigurationStore();
+            mConfigurationStore = new ConfigurationStore();
         }
 
         protected void Page_Load(object sender, EventArgs e)
@@ -106,7 +106,7 @@ namespace Jalvitor.OrgChart.Pages
         {
             // Loads the item fresh on each call. Each text box's "ItemName" attribute must name a
             // field of that item.
-            OrgChartItem item = ConfigManager.GetOrgChartItemById(ItemId);
+            OrgChartItem item = DataProvider.GetOrgChartItemById(ItemId);
             foreach (RepeaterItem field in FieldsRepeater.Items)
             {
                 var textBox = (TextBox)field.FindControl("FieldControl");
@@ -121,7 +121,7 @@ namespace Jalvitor.OrgChart.Pages
             try
             {
                 OrgChartItem item = SetValues();
-                ConfigManager.UpdatePerson(item);
+                DataProvider.UpdatePerson(item);
                 return true;
             }
             catch (Exception ex)
@@ -170,7 +170,7 @@ namespace Jalvitor.OrgChart.Pages
 
         private void ShowEditForm()
         {
-            OrgChartItem item = ConfigManager.GetOrgChartItemById(ItemId);
+            OrgChartItem item = DataProvider.GetOrgChartItemById(ItemId);
             if (item == null)
             {
                 var errorMessage = $"Specified item with ID='{ItemId}' was not found in orgchart.";

@@ -16,7 +16,7 @@ namespace Jalvitor.OrgChart.Provider
     /// <summary>
     /// The people kept as user profiles in the User Profile Service of the web's site.
     /// </summary>
-    internal class ProfilesProvider : OrgChartCache, IOrgChartService
+    internal class ProfilesProvider : OrgChartCache, IOrgChartDataProvider
     {
         private readonly string webUrl;
 

@@ -29,8 +29,8 @@ namespace Jalvitor.OrgChart.Service
         [OperationContract]
         public List<PersonInfo> FindEmployeesInTree(string configKey, string keyword)
         {
-            using(var client = InitializeClientContext(configKey))
-                return client.FindEmployeesInTree(keyword);
+            using(var dataProvider = CreateDataProvider(configKey))
+                return dataProvider.FindEmployeesInTree(keyword);
         }
 
         [WebInvoke(Method = "GET",
@@ -40,8 +40,8 @@ namespace Jalvitor.OrgChart.Service
         [OperationContract]
         public List<PersonInfo> FindEmployeesInDataSource(string configKey, string keyword)
         {
-            using (var client = InitializeClientContext(configKey))
-                return client.FindEmployeesInDataSource(keyword);
+            using (var dataProvider = CreateDataProvider(configKey))
+                return dataProvider.FindEmployeesInDataSource(keyword);
         }
 
         [WebInvoke(Method = "PUT",
@@ -84,7 +84,7 @@ namespace Jalvitor.OrgChart.Service
         /// Returns the data service for existing configuration on the site
         /// </summary>
         /// <param name="configKey">The name of the configuration</param>
-        private IOrgChartService InitializeClientContext(string configKey)
+        private IOrgChartDataProvider CreateDataProvider(string configKey)
         {
             var handler = new ConfigurationStore();
             var configuration = handler.LoadConfiguration(configKey);

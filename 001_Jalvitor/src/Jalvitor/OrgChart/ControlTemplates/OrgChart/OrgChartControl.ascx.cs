@@ -90,13 +90,13 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         #region Properties
         /// <summary>
-        /// Indicates whether the manager has been found.
+        /// Indicates whether a data provider has been made for the configuration.
         /// </summary>
-        private bool IsManagerFound
+        private bool IsDataProviderFound
         {
             get
             {
-                return GetManager() != null;
+                return GetDataProvider() != null;
             }
         }
 
@@ -141,14 +141,14 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private readonly ConfigurationStore _configurationStore;
         private OrgChartConfiguration _orgChartConfig;
-        private IOrgChartService _dbManager;
+        private IOrgChartDataProvider _dataProvider;
 
-        private IOrgChartService GetManager()
+        private IOrgChartDataProvider GetDataProvider()
         {
-            if (_dbManager != null)
-                return _dbManager;
-            _dbManager = CurrentConfig != null ? DataProviderFactory.Create(CurrentConfig) : null;
-            return _dbManager;
+            if (_dataProvider != null)
+                return _dataProvider;
+            _dataProvider = CurrentConfig != null ? DataProviderFactory.Create(CurrentConfig) : null;
+            return _dataProvider;
         }
 
         private bool _isRequestedCacheClear;
@@ -231,7 +231,7 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
                     return;
             }
 
-            if (!IsManagerFound)
+            if (!IsDataProviderFound)
             {
                 ConfigInitMessage.Visible = true;
                 return;
@@ -272,19 +272,19 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
             if (IsCacheClearNeeded)
             {
-                GetManager().EraseCache();
+                GetDataProvider().EraseCache();
                 Page.Response.Redirect(Page.Request.Url.ToString());
             }
             if (CurrentConfig.VisualConfiguration.GatherInGroups)
             {
-                GroupsAndPersons groupsAndPersons = GetManager().GetGroupsAndPersons(IsCacheClearNeeded);
+                GroupsAndPersons groupsAndPersons = GetDataProvider().GetGroupsAndPersons(IsCacheClearNeeded);
                 if (!ToggleVisibilityByPersonsExistence(groupsAndPersons.Persons))
                     return;
                 BindOrgChartGroups(groupsAndPersons);
             }
             else
             {
-                Dictionary<string, PersonInfo> persons = GetManager().GetPersons(IsCacheClearNeeded);
+                Dictionary<string, PersonInfo> persons = GetDataProvider().GetPersons(IsCacheClearNeeded);
                 if (!ToggleVisibilityByPersonsExistence(persons))
                     return;
                 BindOrgChart(persons);
@@ -303,7 +303,7 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private PersonInfo GetSearchedPerson()
         {
-            return GetManager().FindEmployeesInTree(Page.Request[RequestParamKeyword]).FirstOrDefault();
+            return GetDataProvider().FindEmployeesInTree(Page.Request[RequestParamKeyword]).FirstOrDefault();
         }
 
         private void InitWelcomeMessage()
@@ -312,9 +312,9 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
             jsString.Append(string.Format("\nvar appWebUrl = \"{0}\";", Microsoft.SharePoint.SPContext.Current.Site.Url));
             jsString.Append(string.Format("\nvar hostWebUrl = \"{0}\";", Microsoft.SharePoint.SPContext.Current.Web.Url));
             jsString.Append(string.Format("\nvar configKey = \"{0}\";", ConfigKey));
-            string visibleLevels = IsManagerFound ? CurrentConfig.VisualConfiguration.NumberOfVisibleLevels.ToString() : "0";
+            string visibleLevels = IsDataProviderFound ? CurrentConfig.VisualConfiguration.NumberOfVisibleLevels.ToString() : "0";
             jsString.Append(string.Format("\nvar maxVisibleLevels = {0};", visibleLevels));
-            CustomCss.Text = IsManagerFound ? CurrentConfig.VisualConfiguration.CustomCss : "";
+            CustomCss.Text = IsDataProviderFound ? CurrentConfig.VisualConfiguration.CustomCss : "";
             Page.ClientScript.RegisterClientScriptBlock(GetType(), "InitValues", jsString.ToString(), true);
         }
 
@@ -385,14 +385,14 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private void UpdateTreeNodes(string manageeId, string managerId)
         {
-            GetManager().UpdatePersonManager(manageeId, managerId);
+            GetDataProvider().UpdatePersonManager(manageeId, managerId);
             PopulateOrgChart();
         }
 
         private void DeletePerson(string deleteId)
         {
             string decodedId = DecodeToViewPersonManager(deleteId);
-            GetManager().DeletePerson(decodedId);
+            GetDataProvider().DeletePerson(decodedId);
         }
 
         private string DecodeToViewPersonManager(string serializedLogin)
@@ -454,7 +454,7 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private void BindTogglesYOffset()
         {
-            if (!IsManagerFound || !GetManager().DoesUserHasEditPermissions())
+            if (!IsDataProviderFound || !GetDataProvider().DoesUserHasEditPermissions())
             {
                 IsEditMode = false;
                 EditModeOnOff.Visible = false;
@@ -492,8 +492,6 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private void BindOrgChartGroups(GroupsAndPersons groupsAndPersons)
         {
-            RadOrgChart.OrgChartExpandCollapseNodeCriteria expandCollapsePredicate = null;
-
             this.OrganizationChart.GroupEnabledBinding.NodeBindingSettings.DataFieldID = ExpressionHelpers.GetPropertyName(() => ExpressionHelpers.CreateDefault<OrgChartGroup>().IdHashCode);
             this.OrganizationChart.GroupEnabledBinding.NodeBindingSettings.DataFieldParentID = ExpressionHelpers.GetPropertyName(() => ExpressionHelpers.CreateDefault<OrgChartGroup>().ParentHashCode);
             this.OrganizationChart.GroupEnabledBinding.NodeBindingSettings.DataCollapsedField = ExpressionHelpers.GetPropertyName(() => ExpressionHelpers.CreateDefault<OrgChartGroup>().IsCollapsed);
@@ -509,16 +507,14 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
             // Expand the tree only when the cached data has just been refreshed.
             if (_isRequestedCacheClear || IsCacheClearNeeded)
             {
-                this.OrganizationChart.ExpandNodes(expandCollapsePredicate ?? (e => e.Level < CurrentConfig.VisualConfiguration.NumberOfVisibleLevels - 1));
+                this.OrganizationChart.ExpandNodes(e => e.Level < CurrentConfig.VisualConfiguration.NumberOfVisibleLevels - 1);
                 var allNodes = this.OrganizationChart.GetAllNodes();
-                _dbManager.PushTreeSearchData(allNodes);
+                _dataProvider.PushTreeSearchData(allNodes);
             }
         }
 
         private void BindOrgChart(Dictionary<string, PersonInfo> profiles)
         {
-            RadOrgChart.OrgChartExpandCollapseNodeCriteria expandCollapsePredicate = null;
-
             this.OrganizationChart.DataFieldID = ExpressionHelpers.GetPropertyName(() => ExpressionHelpers.CreateDefault<PersonInfo>().IdHashCode);
             this.OrganizationChart.DataTextField = ExpressionHelpers.GetPropertyName(() => ExpressionHelpers.CreateDefault<PersonInfo>().FullName);
             this.OrganizationChart.DataFieldParentID = ExpressionHelpers.GetPropertyName(() => ExpressionHelpers.CreateDefault<PersonInfo>().ManagerHashCode);
@@ -529,9 +525,9 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
             // Expand the tree only when the cached data has just been refreshed.
             if (_isRequestedCacheClear || IsCacheClearNeeded)
             {
-                this.OrganizationChart.ExpandNodes(expandCollapsePredicate ?? (e => e.Level < CurrentConfig.VisualConfiguration.NumberOfVisibleLevels - 1));
+                this.OrganizationChart.ExpandNodes(e => e.Level < CurrentConfig.VisualConfiguration.NumberOfVisibleLevels - 1);
                 var allNodes = this.OrganizationChart.GetAllNodes();
-                _dbManager.PushTreeSearchData(allNodes);
+                _dataProvider.PushTreeSearchData(allNodes);
             }
         }
 
@@ -540,9 +536,9 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
             try
             {
                 base.Dispose();
-                if (GetManager() != null)
+                if (GetDataProvider() != null)
                 {
-                    GetManager().Dispose();
+                    GetDataProvider().Dispose();
                 }
             }
             catch (Exception ex)
@@ -636,7 +632,7 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
         private void AppendAttributeToControl(HtmlControl control, string toAppend)
         {
             var anchorCssClasses = control.Attributes["class"];
-            if (string.IsNullOrEmpty(anchorCssClasses) == true)
+            if (string.IsNullOrEmpty(anchorCssClasses))
             {
                 control.Attributes.Add("class", toAppend);
             }

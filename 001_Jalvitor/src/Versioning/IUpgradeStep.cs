@@ -3,10 +3,10 @@ namespace Versioning
     /// <summary>
     /// One upgrade step: the version it brings a configuration to, and the work that does it.
     /// </summary>
-    internal interface IVersionedResult
+    internal interface IUpgradeStep
     {
-        string ResultVersion { get; }
+        string Version { get; }
 
-        void ValidateResult(string configurationKey);
+        void Upgrade(string configurationKey);
     }
 }

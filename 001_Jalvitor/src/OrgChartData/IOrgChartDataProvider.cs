@@ -9,7 +9,7 @@ namespace OrgChartData
     /// <summary>
     /// A source of org chart people: a SharePoint list or the user profiles.
     /// </summary>
-    internal interface IOrgChartService : IDisposable
+    internal interface IOrgChartDataProvider : IDisposable
     {
         OrgChartConfiguration Configuration { get; set; }
 

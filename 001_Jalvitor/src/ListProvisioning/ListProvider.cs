@@ -17,7 +17,7 @@ namespace ListProvisioning
     /// The people kept in a SharePoint list, one item per person, the manager a lookup to an item
     /// of the same list. Also provisions such a list.
     /// </summary>
-    internal class ListIdGenerator : OrgChartCache, IOrgChartService
+    internal class ListProvider : OrgChartCache, IOrgChartDataProvider
     {
         private ListDataSourceSettings Settings
         {
