@@ -109,9 +109,9 @@ namespace OrgChartCaching
                 {
                     // Only the group items of each top-level node are collected, and each one is
                     // tagged with that node's path.
-                    foreach (var gi in root.GroupItems)
+                    foreach (var groupItem in root.GroupItems)
                     {
-                        var person = (PersonInfo)gi.DataItem;
+                        var person = (PersonInfo)groupItem.DataItem;
 
                         // This sets the path on the PersonInfo objects the chart nodes hold, not
                         // on copies made here.
@@ -141,13 +141,13 @@ namespace OrgChartCaching
             var persons = cachedData != null ? (IEnumerable<PersonInfo>)cachedData :
                 new List<PersonInfo>();
 
-            foreach (var res in persons)
+            foreach (var person in persons)
             {
                 // A person matches when the query appears, ignoring case, in any one of these
                 // seven fields.
-                if (MatchesQuery(res, query))
+                if (MatchesQuery(person, query))
                 {
-                    result.Add(res);
+                    result.Add(person);
                 }
             }
 
@@ -158,15 +158,15 @@ namespace OrgChartCaching
         /// A person matches when the query appears, ignoring case, in any one of these seven
         /// fields.
         /// </summary>
-        protected static bool MatchesQuery(PersonInfo res, string query)
+        protected static bool MatchesQuery(PersonInfo person, string query)
         {
-            return StringExtensions2.ContainsIgnoreCase(res.FullName, query)
-                    || StringExtensions2.ContainsIgnoreCase(res.Department, query)
-                    || StringExtensions2.ContainsIgnoreCase(res.Title, query)
-                    || StringExtensions2.ContainsIgnoreCase(res.Office, query)
-                    || StringExtensions2.ContainsIgnoreCase(res.WorkEmail, query)
-                    || StringExtensions2.ContainsIgnoreCase(res.WorkPhone, query)
-                    || StringExtensions2.ContainsIgnoreCase(res.CellPhone, query);
+            return StringExtensions2.ContainsIgnoreCase(person.FullName, query)
+                    || StringExtensions2.ContainsIgnoreCase(person.Department, query)
+                    || StringExtensions2.ContainsIgnoreCase(person.Title, query)
+                    || StringExtensions2.ContainsIgnoreCase(person.Office, query)
+                    || StringExtensions2.ContainsIgnoreCase(person.WorkEmail, query)
+                    || StringExtensions2.ContainsIgnoreCase(person.WorkPhone, query)
+                    || StringExtensions2.ContainsIgnoreCase(person.CellPhone, query);
         }
 
         /// <summary>

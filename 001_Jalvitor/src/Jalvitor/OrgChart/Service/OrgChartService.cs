@@ -52,8 +52,8 @@ namespace Jalvitor.OrgChart.Service
         [OperationContract]
         public void UpdateConfiguration(OrgChartConfiguration configuration, string configKey)
         {
-            var handler = new ConfigurationStore();
-            handler.SaveConfiguration(configuration, configKey);
+            var configurationStore = new ConfigurationStore();
+            configurationStore.SaveConfiguration(configuration, configKey);
         }
 
         [OperationContract]
@@ -64,8 +64,8 @@ namespace Jalvitor.OrgChart.Service
            BodyStyle = WebMessageBodyStyle.Wrapped)]
         public void ResetConfiguration(string configKey)
         {
-            var handler = new ConfigurationStore();
-            handler.ClearConfiguration(configKey);
+            var configurationStore = new ConfigurationStore();
+            configurationStore.ClearConfiguration(configKey);
         }
 
         [WebInvoke(Method = "GET",
@@ -75,8 +75,8 @@ namespace Jalvitor.OrgChart.Service
         [OperationContract]
         public OrgChartConfiguration GetConfiguration(string configKey)
         {
-            var handler = new ConfigurationStore();
-            return handler.LoadConfiguration(configKey);
+            var configurationStore = new ConfigurationStore();
+            return configurationStore.LoadConfiguration(configKey);
         }
         #endregion
         
@@ -86,8 +86,8 @@ namespace Jalvitor.OrgChart.Service
         /// <param name="configKey">The name of the configuration</param>
         private IOrgChartDataProvider CreateDataProvider(string configKey)
         {
-            var handler = new ConfigurationStore();
-            var configuration = handler.LoadConfiguration(configKey);
+            var configurationStore = new ConfigurationStore();
+            var configuration = configurationStore.LoadConfiguration(configKey);
             return DataProviderFactory.Create(configuration);
         }
     }
