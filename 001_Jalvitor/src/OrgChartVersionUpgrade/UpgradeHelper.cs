@@ -19,7 +19,7 @@ namespace OrgChartVersionUpgrade
         private const string JalvitorOrgChartVersionKey = "JalvitorOrgChartVers{0}";
 
         /// <summary>
-        /// Initializaes the versioning
+        /// Initializes the versioning
         /// </summary>
         /// <param name="configKey">key of the configuration the version upgrades are applied to</param>
         public static void EnsureUpgraded(string configKey)
@@ -39,7 +39,7 @@ namespace OrgChartVersionUpgrade
             if (isUpToDate)
                 return; //same version, do nothing
 
-            //th site url required to open site with memeber access list
+            //the site url required to open site with member access list
             string currentWebUrl = SPContext.Current.Web.Url;
 
             // The URL is read first because the site is reopened under the elevated identity.
@@ -49,7 +49,7 @@ namespace OrgChartVersionUpgrade
                 using (SPSite site = new SPSite(currentWebUrl))
                 using (SPWeb web = site.OpenWeb())
                 {
-                    //get required upgardes
+                    //get required upgrades
                     IEnumerable<IUpgradeStep> upgrades = VersionSorter.GetSortedUpgradeSteps(lastInstalledVersion);
 
                     // With no steps to run, the assembly version is stored directly.

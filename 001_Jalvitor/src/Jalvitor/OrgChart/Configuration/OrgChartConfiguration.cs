@@ -134,9 +134,9 @@ namespace Jalvitor.OrgChart.Configuration
         }
 
         /// <summary>
-        /// Gets the field mapppingby internal.
+        /// Gets the field mapping by its internal name.
         /// </summary>
-        /// <param name="fieldInternalName">Name of the field internal.</param>
+        /// <param name="fieldInternalName">The field's internal name.</param>
         /// <returns></returns>
         public FieldMapping GetFieldMappingByInternalName(string fieldInternalName)
         {
@@ -145,9 +145,9 @@ namespace Jalvitor.OrgChart.Configuration
             return this.FieldsMapping.FirstOrDefault(x => x.InternalFieldName.Equals(fieldInternalName, StringComparison.OrdinalIgnoreCase));
         }
         /// <summary>
-        /// Gets the field mapppingby sharer point field name.
+        /// Gets the field mapping by its org chart field name.
         /// </summary>
-        /// <param name="orgChartName">Name of the org chart.</param>
+        /// <param name="orgChartName">The org chart field name.</param>
         /// <returns></returns>
         public FieldMapping GetFieldMappingByOrgChartName(string orgChartName)
         {

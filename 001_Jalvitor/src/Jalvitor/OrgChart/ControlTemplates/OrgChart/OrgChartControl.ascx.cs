@@ -449,10 +449,10 @@ namespace Jalvitor.OrgChart.ControlTemplates.OrgChart
 
         private void InitRightControlZone()
         {
-            BindTogglesYOffset();
+            BindTogglesVisibility();
         }
 
-        private void BindTogglesYOffset()
+        private void BindTogglesVisibility()
         {
             if (!IsDataProviderFound || !GetDataProvider().DoesUserHasEditPermissions())
             {
